@@ -1,0 +1,9 @@
+namespace THERB.Construction
+{
+    public class Opaque : MaterialBase
+    {
+        public Opaque() : base(Classification.Opaque)
+        {
+        }
+    }
+}

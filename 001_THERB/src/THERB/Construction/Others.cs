@@ -1,0 +1,9 @@
+namespace THERB.Construction
+{
+    public class Others : MaterialBase
+    {
+        public Others() : base(Classification.Others)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace THERB.Construction
+{
+    /// <summary>
+    /// 換気層
+    /// </summary>
+    public class VentilatedCavity : MaterialBase
+    {
+        public VentilatedCavity() : base(Classification.VentilatedCavity)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Text.Json;
+
+namespace THERB.FileWriter
+{
+    public interface IWriter
+    {
+        string WriteToFile(Object data, string filePath);
+    }
+}

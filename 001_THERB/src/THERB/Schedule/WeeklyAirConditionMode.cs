@@ -1,0 +1,8 @@
+namespace THERB.Schedule
+{
+    public enum WeeklyAirConditionMode
+    {
+        NonAirConditioning = 0, 
+        AirConditioning = 1
+    }
+}

@@ -1,0 +1,21 @@
+namespace THERB.Startup
+{
+    /// <summary>
+    /// このプロダクト
+    /// </summary>
+    internal enum ProductType
+    {
+        Standard = 0,
+        Pro = 1,
+        Premium = 2
+    }
+    /// <summary>
+    /// 湿気シミュレーション計算モード
+    /// </summary>
+    internal enum HumidityCalculationMode
+    {
+        None = 0,
+        Simple = 1,
+        Detailed = 2
+    }
+}
