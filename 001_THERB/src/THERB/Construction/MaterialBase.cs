@@ -304,6 +304,8 @@ namespace THERB.Construction
         }
         private Cavity? cavity;
 
+        internal MaterialBase Clone() => (MaterialBase)MemberwiseClone();
+
         /// <summary>
         /// エンティティ情報
         /// </summary>

@@ -32,7 +32,7 @@ namespace THERB.DataSet
             FilePath = filePath;
             Worksheet = worksheet;
             Mode = mode;
-            if (Mode == MaterialMode.Wall)
+            if (Mode == MaterialMode.Construction)
             {
                 solarAttributeCount = 0;
             }

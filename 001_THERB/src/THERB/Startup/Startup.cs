@@ -14,7 +14,7 @@ namespace THERB.Startup
             get => _inside;
             set
             {
-                if (!double.IsFinite(value) || value < 0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < 0)
                     throw new ArgumentOutOfRangeException(nameof(Inside), "Inside must be greater than or equal to 0.");
                 _inside = value;
             }
@@ -29,7 +29,7 @@ namespace THERB.Startup
             get => _outside;
             set
             {
-                if (!double.IsFinite(value) || value < 0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < 0)
                     throw new ArgumentOutOfRangeException(nameof(Outside), "Outside must be greater than or equal to 0.");
                 _outside = value;
             }
@@ -57,7 +57,7 @@ namespace THERB.Startup
             get => _siteLatitude;
             set
             {
-                if (!double.IsFinite(value) || value < -90.0 || value > 90.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < -90.0 || value > 90.0)
                     throw new ArgumentOutOfRangeException(nameof(SiteLatitude), "Site Latitude must be within -90 to 90 degrees.");
 
                 _siteLatitude = value;
@@ -73,7 +73,7 @@ namespace THERB.Startup
             get => _siteLongitude;
             set
             {
-                if (!double.IsFinite(value) || value < -180.0 || value > 180.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < -180.0 || value > 180.0)
                     throw new ArgumentOutOfRangeException(nameof(SiteLongitude), "Site Longitude must be within -180 to 180 degrees.");
 
                 _siteLongitude = value;
@@ -89,7 +89,7 @@ namespace THERB.Startup
             get => _meridianLongitude;
             set
             {
-                if (!double.IsFinite(value) || value < -180.0 || value > 180.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < -180.0 || value > 180.0)
                     throw new ArgumentOutOfRangeException(nameof(MeridianLongitude), "Meridian Longitude must be within -180 to 180 degrees.");
 
                 _meridianLongitude = value;
@@ -105,7 +105,7 @@ namespace THERB.Startup
             get => _orientation;
             set
             {
-                if (!double.IsFinite(value) || value < -360.0 || value > 360.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < -360.0 || value > 360.0)
                     throw new ArgumentOutOfRangeException(nameof(Orientation), "Orientation must be within -360 to 360 degrees.");
 
                 _orientation = value;
@@ -124,7 +124,7 @@ namespace THERB.Startup
             get => _solarAbsorptance;
             set
             {
-                if (!double.IsFinite(value) || value < 0.0 || value > 1.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < 0.0 || value > 1.0)
                     throw new ArgumentOutOfRangeException(nameof(SolarAbsorptance), "Solar Absorptance must be within 0 to 1.");
 
                 _solarAbsorptance = value;
@@ -140,7 +140,7 @@ namespace THERB.Startup
             get => _longwaveEmissivity;
             set
             {
-                if (!double.IsFinite(value) || value < 0.0 || value > 1.0)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < 0.0 || value > 1.0)
                     throw new ArgumentOutOfRangeException(nameof(LongwaveEmissivity), "Longwave Emissivity must be within 0 to 1.");
 
                 _longwaveEmissivity = value;
@@ -254,7 +254,7 @@ namespace THERB.Startup
             get => _initRelativeHumidity;
             set
             {
-                if (!double.IsFinite(value) || value < 0.0 || value > 100)
+                if (double.IsNaN(value) || double.IsInfinity(value) || value < 0.0 || value > 100)
                     throw new ArgumentOutOfRangeException(nameof(InitialRelativeHumidity), "Initial Relative Humidity must be within 0 to 100%.");
 
                 _initRelativeHumidity = value;

@@ -483,14 +483,14 @@ namespace THERB.Room
                 case SurfaceOrientation.West:
                 case SurfaceOrientation.South:
                 case SurfaceOrientation.North:
-                    buildingComponentType = BuildingComponentType.Wall;
+                    buildingComponentType = THERB.Room.BuildingComponentType.Wall;
                     break;
                 case SurfaceOrientation.Upward:
-                    buildingComponentType = BuildingComponentType.Roof;
+                    buildingComponentType = THERB.Room.BuildingComponentType.Roof;
                     break;
                 case SurfaceOrientation.Downward:
                 case SurfaceOrientation.Sloped:
-                    buildingComponentType = BuildingComponentType.Floor;
+                    buildingComponentType = THERB.Room.BuildingComponentType.Floor;
                     break;
                 default:
                     throw new System.IO.InvalidDataException("Unsupported surface orientation: " + Orientation.ToString());
