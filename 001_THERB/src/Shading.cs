@@ -12,6 +12,7 @@ namespace THERB.Room
         public Shading(Rhino.Geometry.Brep brep)
         {
             this.brep = brep;
+            Guid = Guid.NewGuid();
         }
         private Rhino.Geometry.Brep brep;
     }

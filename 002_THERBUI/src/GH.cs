@@ -154,7 +154,7 @@ namespace THERB_UI
                 Converters = { new JsonStringEnumConverter() }  // これで文字列変換が有効になる
             };
             var jsonString = JsonSerializer.Serialize(constructionTable, options);
-            await File.WriteAllTextAsync(fileName, jsonString);
+            File.WriteAllText(fileName, jsonString);
         }
 
 

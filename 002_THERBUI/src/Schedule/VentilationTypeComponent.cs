@@ -158,7 +158,7 @@ protected override void SolveInstance(IGH_DataAccess DA)
       new("ACH", "ACH"),
       new("m3/h", "m3h"),
     };
-    GHDocHelper.CreateValueList(this, document, Params.Input[0] as Param_String, VL, x_offset: 265, y_offset: 10);
+    GHDocHelper.CreateValueList(this, document, Params.Input[0] as Param_String, VL, xoffset: 265, yoffset: 10);
   }
 
   protected override void AfterSolveInstance()
@@ -174,7 +174,7 @@ protected override void SolveInstance(IGH_DataAccess DA)
         { "Air Changes/h" ,"\"ACH\"" },
         { "m3/h" ,"\"m3h\"" },
       };
-      GHDocHelper.InitializeValueList(param, "Unit", values);
+      GHDocHelper.InitializeValueList(param, "Unit", values, 0);
     }
   }
 

@@ -7,7 +7,9 @@ namespace THERB.Startup
     {
         Standard = 0,
         Pro = 1,
-        Premium = 2
+        Premium = 2,
+        TStart = 3,
+        THERB_Mac = 4
     }
     /// <summary>
     /// 湿気シミュレーション計算モード

@@ -220,7 +220,7 @@ namespace THERB.FileWriter
                 difSwitch = (surf.SurfaceType == SurfaceType.Window) ?
                                "          difference successive" :
                                "          successive difference";
-                polyVertices = RhinoUtils.GetOuterLoopVertices(surf.BrepFace);
+                polyVertices = RhinoUtils.GetOuterLoopVertices(surf.BrepFace).Select(p => p * UnitScale).ToList();
                 // Header
                 surfStr.AppendLine(nameValue);
                 surfStr.AppendLine(FormatDataWithComment(surf.No.ToString().PadLeft(11) ?? "", $"element number of {nameValue}"));

@@ -155,7 +155,7 @@ namespace THERB_UI.Construction
                 MaterialBase material = factory.CreateMaterial(materialClassification);
                 material.Guid = InstanceGuid;
                 material.EnglishName = name;
-                material.MultilingualName.Add(Globalization.GetISOLanguageCode(), localizedName);
+                if (!material.MultilingualName.ContainsKey(Globalization.GetISOLanguageCode())) material.MultilingualName.Add(Globalization.GetISOLanguageCode(), localizedName);
                 material.Conductivity = conductivity;
                 material.SpecificHeat = specHeat;
                 material.SpecificWeight = specWeight;

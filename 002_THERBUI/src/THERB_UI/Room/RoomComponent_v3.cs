@@ -12,7 +12,6 @@ using THERB_UI.Properties;
 using THERB;
 using THERB.Construction;
 using THERB.Utils;
-using THERB.Root;
 using THERB.Room;
 using System.Collections.Generic;
 using System.Linq;
@@ -481,9 +480,9 @@ namespace THERB_UI.Room
                             if (construction is not ConstructionTypeEx constructionTypeEx || constructionTypeEx.IsValid)
                             {
                                 buildingSurface.ConstructionType = constructionType;
-                                if (constructionType.ElementNumber != ElementNumber.Interior_Door && constructionType.ElementNumber != ElementNumber.Glazing)
+                                if (constructionType.ElementNumber != ElementNumber.InteriorDoor && constructionType.ElementNumber != ElementNumber.Glazing)
                                 {
-                                    buildingSurface.SurfaceType = constructionType.ElementNumber;
+                                    buildingSurface.SurfaceType = (SurfaceType)constructionType.ElementNumber;
                                 }
                                 else
                                 {
@@ -558,7 +557,7 @@ namespace THERB_UI.Room
                     }
                     else if (construction is ConstructionType constructionType)
                     {
-                        if (constructionType.ElementNumber == ElementNumber.Interior_Door)
+                        if (constructionType.ElementNumber == ElementNumber.InteriorDoor)
                         {
                             interiorDoors[i].ConstructionType = constructionType;
                         }

@@ -51,7 +51,7 @@ namespace THERB_UI.DataSet
                 return;
             }
 
-            ExcelToMaterialFactory converter = new ExcelToMaterialFactory(filePath, sheetName, MaterialMode.ConstructionMaterial);
+            ExcelToMaterialFactory converter = new ExcelToMaterialFactory(filePath, sheetName, MaterialMode.Construction);
             try
             {
                 List<MaterialBase> materials = converter.CreateMaterials();

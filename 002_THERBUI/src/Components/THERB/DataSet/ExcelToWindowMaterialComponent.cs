@@ -48,7 +48,7 @@ namespace THERB_UI.DataSet
                 return;
             }
 
-            var converter = new ExcelToMaterialFactory(filePath, sheetName, MaterialMode.WindowMaterial);
+            var converter = new ExcelToMaterialFactory(filePath, sheetName, MaterialMode.Window);
             try
             {
                 List<MaterialBase> materials = converter.CreateMaterials();

@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using static System.Formats.Asn1.AsnWriter;
 
 namespace THERB_UI.Room
 {
@@ -285,10 +284,10 @@ namespace THERB_UI.Room
                             if (!(construction is ConstructionTypeEx constructionTypeEx) || constructionTypeEx.IsValid)
                             {
                                 surface.ConstructionType = constructionType;
-                                if (constructionType.ElementNumber  != ElementNumber.Interior_Door 
+                                if (constructionType.ElementNumber  != ElementNumber.InteriorDoor 
                                     && constructionType.ElementNumber != ElementNumber.Glazing)
                                 {
-                                    surface.SurfaceType = constructionType.ElementNumber;
+                                    surface.SurfaceType = (SurfaceType)constructionType.ElementNumber;
                                 }
                                 else
                                 {
@@ -366,7 +365,7 @@ namespace THERB_UI.Room
 
                     if (construction is ConstructionType conType)
                     {
-                        if (conType.ElementNumber == ElementNumber.Interior_Door)
+                        if (conType.ElementNumber == ElementNumber.InteriorDoor)
                         {
                             inDoorSurfaces[i].ConstructionType = conType;
                         }

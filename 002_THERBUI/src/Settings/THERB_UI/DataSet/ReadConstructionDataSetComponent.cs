@@ -6,7 +6,6 @@ using System.Text.Json;
 using Grasshopper.Kernel.Data;
 using THERB.Utils;
 using Rhino.UI.Controls;
-using System.Runtime.Intrinsics.X86;
 
 namespace THERB_UI.DataSet
 {

@@ -94,7 +94,7 @@ namespace THERB_UI.DataSet
         private static async System.Threading.Tasks.Task SerializeConstructionDataSet(ConstructionDataSet constructionTable, string fileName)
         {
             string jsonString = JsonSerializer.Serialize(constructionTable, ConstructionJsonOptionsProvider.DefaultOptions);            
-            await File.WriteAllTextAsync(fileName, jsonString);
+            File.WriteAllText(fileName, jsonString);
         }
 
         private static void SerializeConstructionTable02(ConstructionDataSet constructionTable, string fileName)
@@ -117,7 +117,7 @@ namespace THERB_UI.DataSet
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ConstructionDataSet));
 
-            await using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
+            using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
             {
                 serializer.Serialize(fileStream, constructionTable);
             }

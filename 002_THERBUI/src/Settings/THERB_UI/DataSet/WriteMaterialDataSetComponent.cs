@@ -74,7 +74,7 @@ namespace THERB_UI.DataSet
         private static async System.Threading.Tasks.Task SerializeMaterialDataSet(MaterialDataSet materialDataSet, string fileName)
         {
             string jsonString = JsonSerializer.Serialize(materialDataSet, ConstructionJsonOptionsProvider.DefaultOptions);
-            await File.WriteAllTextAsync(fileName, jsonString);
+            File.WriteAllText(fileName, jsonString);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace THERB_UI.DataSet
         {
             XmlSerializer serializer = new XmlSerializer(typeof(MaterialDataSet));
 
-            await using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
+            using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
             {
                 serializer.Serialize(fileStream, materialDataSet);
             }

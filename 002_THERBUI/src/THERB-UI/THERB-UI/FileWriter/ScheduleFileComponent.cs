@@ -313,7 +313,7 @@ namespace THERB_UI.FileWriter
                 // Validate single value
                 if (!Enum.IsDefined(typeof(TEnum), singleValue))
                 {
-                    string validValues = string.Join(", ", Enum.GetValues<TEnum>().Cast<int>());
+                    string validValues = string.Join(", ", Enum.GetValues(typeof(TEnum)).Cast<int>());
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Invalid {modeTypeName} value: {singleValue}. Valid values are {validValues}.");
                     return false;
                 }
@@ -330,7 +330,7 @@ namespace THERB_UI.FileWriter
                     // Validate enum values
                     if (!Enum.IsDefined(typeof(TEnum), value))
                     {
-                        string validValues = string.Join(", ", Enum.GetValues<TEnum>().Cast<int>());
+                        string validValues = string.Join(", ", Enum.GetValues(typeof(TEnum)).Cast<int>());
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Invalid {modeTypeName} value: {value}. Valid values are {validValues}.");
                         return false;
                     }

@@ -11,7 +11,6 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using THERB_UI.Utils;
-using THERB.Helper;
 using Grasshopper.Kernel.Parameters;
 using THERB.Room;
 
@@ -83,7 +82,7 @@ namespace THERB_UI.Utils
             {
                 { SurfaceType.ExteriorWall, Color.Goldenrod },
                 { SurfaceType.InteriorWall, Color.BurlyWood },
-                { SurfaceType.FloorCeiling, Color.Beige },
+                { SurfaceType.FloorAndCeiling, Color.Beige },
                 { SurfaceType.Roof, Color.SaddleBrown },
                 { SurfaceType.Ground, Color.Gray },
                 { SurfaceType.Window, Color.SkyBlue },

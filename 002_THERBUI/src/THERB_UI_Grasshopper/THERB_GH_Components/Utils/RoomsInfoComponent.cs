@@ -5,7 +5,6 @@ using THERB.Room;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Display;
-using THERB.Helper;
 using Grasshopper.Kernel.Types;
 
 namespace THERB_UI.Utils

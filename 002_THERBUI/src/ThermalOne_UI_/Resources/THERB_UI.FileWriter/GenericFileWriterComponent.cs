@@ -7,8 +7,6 @@ using THERB;
 using THERB.Room;
 using THERB.Construction;
 using THERB.Utils;
-using THERB.Utils.Converter;
-using THERB.Utils.LBNL;
 
 using THERB_UI.Utils;
 using Grasshopper.Kernel.Types;

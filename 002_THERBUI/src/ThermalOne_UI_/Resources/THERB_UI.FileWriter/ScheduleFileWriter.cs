@@ -4,15 +4,11 @@ using Grasshopper.Kernel.Parameters.Hints;
 using Grasshopper.Kernel.Types;
 
 using THERB_UI.Utils;
-using THERB_UI.Utils.Controls;
 
 using System;
 using System.Drawing;
 using THERB.Room;
-using THERB.Room.Schedule;
-using THERB.Utils.Converter;
 using THERB.Schedule;
-using THERB.Utils.LBNL;
 using THERB.Utils;
 
 

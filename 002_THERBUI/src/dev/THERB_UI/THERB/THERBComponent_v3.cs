@@ -575,7 +575,7 @@ namespace THERB_UI
             if (!GrasshopperLicenseExtensions.CheckAndReportLicense(
                     this,
                     LicenseConfig.ExpiryDate,         // Expiration date
-                    alertDays: 30                      // Pre-expiry warning
+                    warningDays: 30                      // Pre-expiry warning
                 ))
             {
                 return;

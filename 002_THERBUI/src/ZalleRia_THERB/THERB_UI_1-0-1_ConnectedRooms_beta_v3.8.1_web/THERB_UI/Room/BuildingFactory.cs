@@ -256,7 +256,7 @@ namespace THERB_UI.Room
                                                 component.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Either Surface has windows, but they are ignored.\n" + messageStringCase);
                                             }
 
-                                            if (surfA.BuildingComponentType == BuildingComponentType.UNDEFINED)
+                                            if (surfA.BuildingComponentType == BuildingComponentType.Wall)
                                             {
                                                 if (surfA.HasInteriorDoor && surfB.HasInteriorDoor)
                                                 {
@@ -336,7 +336,7 @@ namespace THERB_UI.Room
                                                         resultList.Add((roomA, surfA, roomB));
                                                         break;
                                                     }
-                                                    else if (surfA.buildingComponentType == null && !(surfB.ConstructionType == null))
+                                                    else if (surfA.ConstructionType == null && !(surfB.ConstructionType == null))
                                                     {
                                                         //isManulAssignedがfalseだから
                                                         surfB.SurfaceType = THERB.Room.SurfaceType.InteriorWall;
@@ -361,7 +361,7 @@ namespace THERB_UI.Room
 
                                                 }
                                             }
-                                            else if (surfA.BuildingComponentType == BuildingComponentType.ROOF || surfA.BuildingComponentType == BuildingComponentType.FLOOR)
+                                            else if (surfA.BuildingComponentType == BuildingComponentType.Roof || surfA.BuildingComponentType == BuildingComponentType.Floor)
                                             {
                                                 if (surfA.ConstructionType != null)
                                                 {
@@ -398,7 +398,7 @@ namespace THERB_UI.Room
                                                     resultList.Add((roomA, surfA, roomB));
                                                     break;
                                                 }
-                                                else if (surfA.buildingComponentType == null && surfB.ConstructionType != null)
+                                                else if (surfA.ConstructionType == null && surfB.ConstructionType != null)
                                                 {
                                                     //isManulAssignedがfalseだから
                                                     surfB.SurfaceType = THERB.Room.SurfaceType.FloorAndCeiling;
