@@ -55,7 +55,7 @@ protected override void RegisterOutputParams(GH_OutputParamManager pManager)
 protected override void SolveInstance(IGH_DataAccess DA)
 {
   var unit = "";
-  Room room = null;
+  THERB.Room.Room room = null;
   var weekdayValues = new List<double>();
   var weekendValues = new List<double>();
 

@@ -41,7 +41,7 @@ namespace THERB_UI.Construction
             pManager.AddNumberParameter("Moisture Conductivity", "MC", "The moisture conductivity of the layer[kg / m s Pa] or [kg / m2 s Pa]", GH_ParamAccess.item);
             pManager.AddNumberParameter("Moisture Capacity", "MCP", "The moisture capacity of the layer [kg / m3 (kg / kg)]", GH_ParamAccess.item);
             pManager.AddGenericParameter("Cavity", "Cv", "Cavity property", GH_ParamAccess.item);
-            for (int i = 0; i < nBaseInputs; i++)
+            for (int i = 0; i <= nBaseInputs; i++)
             {
                 if (i == 0 || i == 2)
                 {
@@ -78,21 +78,21 @@ namespace THERB_UI.Construction
             }
             switch(materialClassification)
             {
-                case Classification.OpaqueWithoutCavity:               // 1
+                case Classification.Opaque:                            // 1
                 case Classification.CavityRegardedAsWall:              // 3
                     CavityOption = false;
                     break;
                 case Classification.AirCavity:                         // 2
                 case Classification.VentilatedCavity:                  // 4
                 case Classification.GlassSealedCavity:                 // 5
-                case Classification.SlightlyVentilatedCavity:          // 6
-                case Classification.OpaqueWithCavity:                  // 8
+                case Classification.Transparency:                      // 2
+                case Classification.LowE:                              // 8
                     CavityOption = true;
                     break;
                 case Classification.Sheet:                             // 7
                 case Classification.WindowShade:                       // 9
                 case Classification.VenetianBlind:                     // 10
-                case Classification.OtherMaterial:                     // 11
+                case Classification.Others:                            // 11
                     CavityOption = false;
                     break;
                 default:
@@ -143,7 +143,7 @@ namespace THERB_UI.Construction
             Cavity? cavity = null;
             if (!DA.GetData(iR++, ref cavity))
             {
-                if (CavityOption && materialClassification != Classification.AirCavity && materialClassification != Classification.OpaqueWithCavity)
+                if (CavityOption && materialClassification != Classification.AirCavity && materialClassification != Classification.LowE)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"The material ({materialClassification}) must have a cavity.");
                 }

@@ -48,10 +48,10 @@ namespace THERB_UI.Construction
                 {
                     switch(material.Classification)
                     {
-                        case Classification.OpaqueWithoutCavity:               // 1
+                        case Classification.Opaque:                            // 1
                         case Classification.AirCavity:                         // 2
                         case Classification.CavityRegardedAsWall:              // 3
-                        case Classification.SlightlyVentilatedCavity:          // 6
+                        case Classification.Transparency:                      // 2
                             division = 1;
                             break;
                         case Classification.VentilatedCavity:                  // 4
@@ -59,10 +59,10 @@ namespace THERB_UI.Construction
                             division = 2;
                             break;
                         case Classification.Sheet:                             // 7
-                        case Classification.OpaqueWithCavity:                  // 8
+                        case Classification.LowE:                              // 8
                         case Classification.WindowShade:                       // 9
                         case Classification.VenetianBlind:                     // 10
-                        case Classification.OtherMaterial:                     // 11
+                        case Classification.Others:                            // 11
                             if(thickness == 0)
                             {
                                 division = 0;

@@ -75,8 +75,7 @@ namespace THERB_UI.Construction
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Invalid classification number({rawClassification})");
                 return;
             }
-            if(materialClassification == Classification.VentilatedCavity || materialClassification == Classification.GlassSealedCavity 
-                || materialClassification == Classification.SlightlyVentilatedCavity)
+            if(materialClassification == Classification.VentilatedCavity || materialClassification == Classification.GlassSealedCavity)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Non-supported classification number({rawClassification}: {materialClassification}) for the component");
                 return;

@@ -178,7 +178,7 @@ namespace THERB_UI.Construction
                         var layerMaterial = constructionType.Layers[i].Material;
                         switch (layerMaterial.Classification)
                         {
-                            case Classification.InsulatingMaterial:
+                            case Classification.Opaque:
                                 if (layerMaterial.Conductivity < 0.1)
                                 {
                                     brushError = new SolidBrush(Color.Gray);
@@ -188,23 +188,21 @@ namespace THERB_UI.Construction
                                     brushError = new SolidBrush(Color.LightGray);
                                 }
                                 break;
-                            case Classification.WaterProofMembranes:
-                            case Classification.DPMsDPCsAndVCL:
-                            case Classification.RoofingUnderlays:
-                            case Classification.WindBarriersAndSarking:
+                            case Classification.Sheet:
+                            case Classification.LowE:
+                            case Classification.WindowShade:
+                            case Classification.VenetianBlind:
                                 brushError = new SolidBrush(Color.LightBlue);
                                 break;
-                            case Classification.NonMetallicFibrousMaterial:
-                            case Classification.PaperMaterial:
+                            case Classification.Transparency:
+                            case Classification.Others:
                                 brushError = new SolidBrush(Color.Aqua);
                                 break;
-                            case Classification.MetallicMaterial:
-                            case Classification.StillAir:
-                            case Classification.VentingAirSpace:
-                            case Classification.AtticAirSpace:
+                            case Classification.CavityRegardedAsWall:
+                            case Classification.AirCavity:
+                            case Classification.VentilatedCavity:
+                            case Classification.GlassSealedCavity:
                                 brushError = new SolidBrush(Color.LightGreen);
-                                break;
-                            case Classification.RadiantBarriers:
                                 break;
                             default:
                                 throw new ArgumentException($"Unknown material classification: {layerMaterial.Classification}");

@@ -187,14 +187,12 @@ namespace THERB_UI.Room
                     {
                         switch (wall.SurfaceType)
                         {
-                            case SurfaceType.Floor:
-                            case SurfaceType.Roof:
+                            case SurfaceType.ExteriorWall:
+                            case SurfaceType.InteriorWall:
                                 break;
-                            case SurfaceType.Ceiling:
-                            case SurfaceType.GroundFloor:
-                            case SurfaceType.UndergroundFloor:
-                            case SurfaceType.UndergroundWall:
-                            case SurfaceType.AdiabaticInterWall:
+                            case SurfaceType.FloorAndCeiling:
+                            case SurfaceType.Roof:
+                            case SurfaceType.Ground:
                                 // v0.3.0 caution用メッセージに変更
                                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"There is a door on {wall.Name}{wall.LocalName} in Room {room.No}. This door is ignored as data.");
                                 wall.InteriorDoors.Clear();

@@ -206,23 +206,20 @@ namespace THERB_UI.Room
                         {
                             switch (bs.SurfaceType)
                             {
-                                case SurfaceType.Ceiling:
-                                case SurfaceType.Floor:
-                                case SurfaceType.Assumed:
-                                case SurfaceType.Underground:
-                                case SurfaceType.Others:
+                                case SurfaceType.FloorAndCeiling:
+                                case SurfaceType.Roof:
+                                case SurfaceType.Ground:
                                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"There is a door on {bs.Name}{bs.LocalName} in Room {room.No}. This door is ignored as data.");
                                     bs.InteriorDoors.Clear();
                                     break;
 
-                                case SurfaceType.InternalWall:
-                                case SurfaceType.ExternalWall:
+                                case SurfaceType.InteriorWall:
+                                case SurfaceType.ExteriorWall:
                                     // do nothing
                                     break;
 
                                 case SurfaceType.Window:
                                 case SurfaceType.Shading:
-                                case SurfaceType.Invalid:
                                 default:
                                     throw new InvalidEnumArgumentException("The SurfaceType does not correspond to the door configuration.");
                             }

@@ -51,7 +51,7 @@ namespace THERB_UI.Utils
             {
                 building = (Building)gh_ObjWrapper.Value;
             }
-            else if (gh_ObjWrapper.Value is Room room)
+            else if (gh_ObjWrapper.Value is THERB.Room.Room room)
             {
                 building = new Building(new Rooms(room));
             }

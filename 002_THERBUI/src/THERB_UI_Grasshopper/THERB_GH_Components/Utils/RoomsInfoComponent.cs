@@ -64,7 +64,7 @@ namespace THERB_UI.Utils
             {
                 building = (Building)gh_ObjWrapper.Value;
             }
-            else if (gh_ObjWrapper.Value is Room room)
+            else if (gh_ObjWrapper.Value is THERB.Room.Room room)
             {
                 building = new Building(new Rooms(room));
             }
@@ -135,7 +135,7 @@ namespace THERB_UI.Utils
             if (_displayGeoInfo)
             { CreateTextEntityForSurface(tolerance, building); }
 
-            foreach (Room room in building.Rooms)
+            foreach (THERB.Room.Room room in building.Rooms)
             {
                 if (room == null)
                 {
@@ -177,7 +177,7 @@ namespace THERB_UI.Utils
             }
         }
 
-        private void CreateTextDotForRoomName(Room room)
+        private void CreateTextDotForRoomName(THERB.Room.Room room)
         {
             if (room == null) { return; }
             Rhino.Geometry.BoundingBox bounding = room.Brep.GetBoundingBox(true);

@@ -54,16 +54,16 @@ namespace THERB_UI.FileWriter
                 return;
             }
 
-            new Room();
-            List<Room> environments = new List<Room>();
+            new THERB.Room.Room();
+            List<THERB.Room.Room> environments = new List<THERB.Room.Room>();
             DA.GetDataList(1, environments);
-            List<Room> comfort = new List<Room>();
+            List<THERB.Room.Room> comfort = new List<THERB.Room.Room>();
             DA.GetDataList(2, comfort);
-            List<Room> airConditioning = new List<Room>();
+            List<THERB.Room.Room> airConditioning = new List<THERB.Room.Room>();
             DA.GetDataList(3, airConditioning);
-            List<Room> heatGain = new List<Room>();
+            List<THERB.Room.Room> heatGain = new List<THERB.Room.Room>();
             DA.GetDataList(4, heatGain);
-            List<Room> surfaceTemp = new List<Room>();
+            List<THERB.Room.Room> surfaceTemp = new List<THERB.Room.Room>();
             DA.GetDataList(5, surfaceTemp);
 
             if (!THERB.Utils.Licensing.GrasshopperLicenseExtensions.CheckAndReportLicense(

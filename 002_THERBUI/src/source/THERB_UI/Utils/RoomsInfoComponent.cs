@@ -166,7 +166,7 @@ public class RoomsInfoComponent : GH_Component
         }
     }
 
-    private void CreateTextDotForRoomName(Room room)
+    private void CreateTextDotForRoomName(THERB.Room.Room room)
     {
         if (room == null) return;
 

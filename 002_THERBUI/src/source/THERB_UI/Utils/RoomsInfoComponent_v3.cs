@@ -206,7 +206,7 @@ public class RoomsInfoComponent_v3 : GH_Component
         }
     }
 
-    private void CreateTextDotForRoomName(Room room)
+    private void CreateTextDotForRoomName(THERB.Room.Room room)
     {
         if (room == null) return;
 
@@ -227,7 +227,7 @@ public class RoomsInfoComponent_v3 : GH_Component
         textDots.Add(textDot);
     }
 
-    private void CreateTextEntityForSurface(double tolerance, SurfaceBase surf, Room room, bool displaySurfNo)
+    private void CreateTextEntityForSurface(double tolerance, SurfaceBase surf, THERB.Room.Room room, bool displaySurfNo)
     {
         if (!surf.Enabled) return;
 
