@@ -237,8 +237,8 @@ public class RoomsInfoComponent_v3 : GH_Component
             var sequenceNo = surf.GetSequenceNumber(room.No);
             if (sequenceNo != null)
             {
-                var textEntity = this.surfaceTextEntities[id];
-                textEntity.PlainText += $" / Room {room.No}: Surf no. {sequenceNo.Value}";
+                var surfaceText = this.surfaceTextEntities[id];
+                surfaceText.PlainText += $" / Room {room.No}: Surf no. {sequenceNo.Value}";
             }
 
             return;
