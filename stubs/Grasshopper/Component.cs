@@ -4,7 +4,6 @@
 // its parameter server and the data access given to SolveInstance.
 
 using System.Collections;
-using System.Drawing;
 using System.Windows.Forms;
 using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Data;

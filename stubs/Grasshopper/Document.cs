@@ -31,7 +31,7 @@ namespace Grasshopper.Kernel
         private bool solving;
         private bool solutionRequested;
 
-        // Empty until the document is saved.
+        // Null until the host sets it or saves the document.
         public string FilePath { get; set; }
 
         public IList<IGH_DocumentObject> Objects

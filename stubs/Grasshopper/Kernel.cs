@@ -288,30 +288,45 @@ namespace Grasshopper.Kernel
             m_attributes = new GH_ObjectAttributes(this);
         }
 
-        // Adds a message unless the same one is already there.
+        // Adds a message unless the same one is already there (also from other threads).
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text)
         {
             KeyValuePair<GH_RuntimeMessageLevel, string> message = new KeyValuePair<GH_RuntimeMessageLevel, string>(level, text);
-            if (!messages.Contains(message))
+            lock (messages)
             {
-                messages.Add(message);
+                if (!messages.Contains(message))
+                {
+                    messages.Add(message);
+                }
             }
         }
 
         public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level)
         {
-            return messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
+            lock (messages)
+            {
+                return messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
+            }
         }
 
         // The most severe level among the messages; Blank when there are none.
         public GH_RuntimeMessageLevel RuntimeMessageLevel
         {
-            get { return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key); }
+            get
+            {
+                lock (messages)
+                {
+                    return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key);
+                }
+            }
         }
 
         public void ClearRuntimeMessages()
         {
-            messages.Clear();
+            lock (messages)
+            {
+                messages.Clear();
+            }
         }
 
         public virtual GH_Document OnPingDocument()

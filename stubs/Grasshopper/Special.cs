@@ -109,12 +109,25 @@ namespace Grasshopper.Kernel.Special
         {
         }
 
-        public string UserText { get; set; } = string.Empty;
+        private string userText = string.Empty;
+
+        // Setting the text expires the panel.
+        public string UserText
+        {
+            get
+            {
+                return userText;
+            }
+            set
+            {
+                userText = value ?? string.Empty;
+                ExpireSolution(false);
+            }
+        }
 
         public void SetUserText(string text)
         {
-            UserText = text ?? string.Empty;
-            ExpireSolution(false);
+            UserText = text;
         }
 
         internal override void CollectData(GH_DocumentObject reporter)
