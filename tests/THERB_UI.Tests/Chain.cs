@@ -43,6 +43,7 @@ namespace THERBUITests
             {
                 host.Wire(order[i] == 0 ? (GH_Component)Window : Types[order[i]], 0, Set, i);
             }
+            host.Solve();
         }
 
         private LayerComponent Layer(MaterialComponent material, double thickness)
@@ -61,29 +62,36 @@ namespace THERBUITests
             return param;
         }
 
-        public static Brep Rectangle(double x0, double y0, double z0, double x1, double y1, double z1)
+        public static Brep Rectangle(double x0, double y0, double z0, double x1, double y1, double z1, double k = 1)
         {
+            x0 *= k; y0 *= k; z0 *= k; x1 *= k; y1 *= k; z1 *= k;
             return x0 == x1
                 ? Brep.CreateFromCornerPoints(new Point3d(x0, y0, z0), new Point3d(x0, y1, z0), new Point3d(x0, y1, z1), new Point3d(x0, y0, z1), 0.001)
                 : Brep.CreateFromCornerPoints(new Point3d(x0, y0, z0), new Point3d(x1, y0, z0), new Point3d(x1, y1, z1), new Point3d(x0, y1, z1), 0.001);
         }
 
-        // Two rooms sharing the wall x = 4 and the building; solved.
-        public Chain WithBuilding()
+        // Two rooms sharing the wall x = 4 (its construction given on B's side) and the building,
+        // in model units of k metres; solved.
+        public Chain WithBuilding(double k = 1, bool door = true)
         {
             RoomA = Host.Add(new RoomComponent_v3(), "A");
-            RoomA.Params.Input[1].AddSource(Geo(CoreTests.Box(0, 0, 0, 4, 5, 3)));
-            RoomA.Params.Input[2].AddSource(Geo(Rectangle(1, 0, 1, 3, 0, 2)));
-            RoomA.Params.Input[3].AddSource(Geo(Rectangle(4, 1, 0, 4, 2, 2)));
+            RoomA.Params.Input[1].AddSource(Geo(CoreTests.Box(0, 0, 0, 4 * k, 5 * k, 3 * k)));
+            RoomA.Params.Input[2].AddSource(Geo(Rectangle(1, 0, 1, 3, 0, 2, k)));
+            if (door)
+            {
+                RoomA.Params.Input[3].AddSource(Geo(Rectangle(4, 1, 0, 4, 2, 2, k)));
+            }
             RoomB = Host.Add(new RoomComponent_v3(), "B");
-            RoomB.Params.Input[1].AddSource(Geo(CoreTests.Box(4, 0, 0, 8, 5, 3)));
+            RoomB.Params.Input[1].AddSource(Geo(CoreTests.Box(4 * k, 0, 0, 8 * k, 5 * k, 3 * k)));
             Building = Host.Add(new RoomsComponent_v4());
             Host.Wire(RoomA, 0, Building, 1);
             Host.Wire(RoomB, 0, Building, 1);
-            Building.Params.Input[4].AddSource(Geo(Brep.CreateFromCornerPoints(new Point3d(0.5, -1, 2.5), new Point3d(3.5, -1, 2.5), new Point3d(3.5, 0, 2.5), new Point3d(0.5, 0, 2.5), 0.001)));
+            Building.Params.Input[4].AddSource(Geo(Rectangle(0.5, -1, 2.5, 3.5, 0, 2.5, k)));
             Host.Wire(Set, 0, Building, 5);
             Host.Solve();
+            string shared = ((THERB.Room.Room)GhHost.Item(RoomB, 0)).WallDictionary[THERB.Room.SurfaceOrientation.West].Single().LocalName;
             Host.Wire(Types[4], 0, RoomA, RoomA.Params.Input.FindIndex(p => p.Name == "(Roof 1)"));
+            Host.Wire(Types[2], 0, RoomB, RoomB.Params.Input.FindIndex(p => p.Name == shared));
             Host.Solve();
             return this;
         }

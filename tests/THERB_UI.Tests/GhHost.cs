@@ -13,8 +13,11 @@ namespace THERBUITests
 
         public string Folder { get; }
 
+        private readonly bool save;
+
         public GhHost(bool save = true)
         {
+            this.save = save;
             Folder = Path.Combine(Path.GetTempPath(), "therb_ui_tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             Instances.ActiveCanvas = new GH_Canvas { Document = Doc };
@@ -47,10 +50,13 @@ namespace THERBUITests
             to.Params.Input[input].AddSource(from.Params.Output[output]);
         }
 
-        // Saves (so that components that rely on Write see it) and solves.
+        // Saves (so that components that rely on Write see it), unless the document stays unsaved, and solves.
         public void Solve()
         {
-            Doc.Save(Path.Combine(Folder, "test.gh"));
+            if (save)
+            {
+                Doc.Save(Path.Combine(Folder, "test.gh"));
+            }
             Doc.NewSolution(false);
         }
 
