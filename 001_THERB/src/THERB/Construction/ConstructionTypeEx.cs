@@ -50,6 +50,8 @@ namespace THERB.Construction
             OutsideMoistureTransferCoefficient = constructionType.OutsideMoistureTransferCoefficient;
 
             Layers = constructionType.Layers;
+            CavityHeight = constructionType.CavityHeight;
+            Guid = constructionType.Guid;
         }
     }
 }

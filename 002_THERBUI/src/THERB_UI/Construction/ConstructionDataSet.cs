@@ -36,12 +36,13 @@ namespace THERB_UI.Construction
             }
             if (isFullData)
             {
-                int newParameterNumber = (Params.Input.Count) + 1;
+                int newParameterNumber = (Params.Input.Count);
                 Param_GenericObject parameter = new Param_GenericObject();
                 parameter.Name = $"Construction {newParameterNumber}";
                 parameter.NickName = $"C {newParameterNumber}";
                 parameter.Description = "Construction object";
                 parameter.Access = GH_ParamAccess.item;
+                parameter.Optional = true;
                 Params.RegisterInputParam(parameter, newParameterNumber);
             }
             Params.OnParametersChanged();
