@@ -71,7 +71,7 @@ namespace THERB.DataSet
                     throw new ArgumentException($"Worksheet '{Worksheet}' not found.");
                 }
 
-                int rows = ws.Rows().Count();
+                int rows = ws.LastRowUsed()?.RowNumber() ?? 0;
                 materialDataSet = new MaterialDataSet();
 
                 for (int row = 1; row <= rows; row++)

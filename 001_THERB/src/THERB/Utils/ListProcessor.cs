@@ -19,7 +19,7 @@ namespace THERB.Utils
                 }
                 if (addFlag)
                 {
-                    result.Add((T)item.Clone());
+                    continue;
                 }
                 else
                 {
