@@ -244,7 +244,7 @@ namespace THERB_UI.Utils
                 var surfaces = room.GetAllWallsAsList();
                 foreach (var surf in surfaces)
                 {
-                    if (!surf.Enabled) { return; }
+                    if (!surf.Enabled) { continue; }
 
                     var face = surf.BrepFace;
                     Rhino.Geometry.Plane planeForRendering;
