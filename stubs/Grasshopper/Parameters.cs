@@ -13,9 +13,15 @@ namespace Grasshopper.Kernel
     {
         private readonly List<IGH_Param> sources = new List<IGH_Param>();
 
-        protected GH_Param(string name, string nickname, string description)
+        // The name of its kind of data and its kind of goo (null: any).
+        private readonly string typeName;
+        private readonly Type gooType;
+
+        protected GH_Param(string name, string nickname, string description, string typeName = "Generic Data", Type gooType = null)
             : base(name, nickname, description, "Params", "Primitive")
         {
+            this.typeName = typeName;
+            this.gooType = gooType;
         }
 
         public bool Optional { get; set; }
@@ -50,7 +56,7 @@ namespace Grasshopper.Kernel
 
         public virtual string TypeName
         {
-            get { return "Generic Data"; }
+            get { return typeName; }
         }
 
         // The component whose input or output this is; null for a loose parameter.
@@ -125,7 +131,7 @@ namespace Grasshopper.Kernel
         // This parameter's kind of goo for a value or goo; null when it does not convert.
         internal virtual IGH_Goo Cast(object value)
         {
-            return GH_Convert.ToGoo(value);
+            return gooType == null ? GH_Convert.ToGoo(value) : CastTo(value, gooType);
         }
 
         // Fills VolatileData from the sources, or from the persistent data when there are
@@ -186,133 +192,58 @@ namespace Grasshopper.Kernel.Parameters
 
     public class Param_Number : GH_Param
     {
-        public Param_Number() : base("Number", "Num", "Contains a collection of floating point numbers")
+        public Param_Number() : base("Number", "Num", "Contains a collection of floating point numbers", "Number", typeof(GH_Number))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Number"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Number));
         }
     }
 
     public class Param_Integer : GH_Param
     {
-        public Param_Integer() : base("Integer", "Int", "Contains a collection of integer numbers")
+        public Param_Integer() : base("Integer", "Int", "Contains a collection of integer numbers", "Integer", typeof(GH_Integer))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Integer"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Integer));
         }
     }
 
     public class Param_String : GH_Param
     {
-        public Param_String() : base("Text", "Txt", "Contains a collection of text fragments")
+        public Param_String() : base("Text", "Txt", "Contains a collection of text fragments", "Text", typeof(GH_String))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Text"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_String));
         }
     }
 
     internal class Param_Boolean : GH_Param
     {
-        public Param_Boolean() : base("Boolean", "Bool", "Contains a collection of boolean values")
+        public Param_Boolean() : base("Boolean", "Bool", "Contains a collection of boolean values", "Boolean", typeof(GH_Boolean))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Boolean"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Boolean));
         }
     }
 
     internal class Param_Brep : GH_Param
     {
-        public Param_Brep() : base("Brep", "Brep", "Contains a collection of Breps")
+        public Param_Brep() : base("Brep", "Brep", "Contains a collection of Breps", "Brep", typeof(GH_Brep))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Brep"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Brep));
         }
     }
 
     internal class Param_Mesh : GH_Param
     {
-        public Param_Mesh() : base("Mesh", "Mesh", "Contains a collection of polygon meshes")
+        public Param_Mesh() : base("Mesh", "Mesh", "Contains a collection of polygon meshes", "Mesh", typeof(GH_Mesh))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Mesh"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Mesh));
         }
     }
 
     internal class Param_Curve : GH_Param
     {
-        public Param_Curve() : base("Curve", "Crv", "Contains a collection of generic curves")
+        public Param_Curve() : base("Curve", "Crv", "Contains a collection of generic curves", "Curve", typeof(GH_Curve))
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Curve"; }
-        }
-
-        internal override IGH_Goo Cast(object value)
-        {
-            return CastTo(value, typeof(GH_Curve));
         }
     }
 
     // Any geometry, each kept in its own kind of goo.
     internal class Param_Geometry : GH_Param
     {
-        public Param_Geometry() : base("Geometry", "Geo", "Contains a collection of generic geometry")
+        public Param_Geometry() : base("Geometry", "Geo", "Contains a collection of generic geometry", "Geometry")
         {
-        }
-
-        public override string TypeName
-        {
-            get { return "Geometry"; }
         }
 
         internal override IGH_Goo Cast(object value)
