@@ -46,7 +46,7 @@ namespace THERBUITests
             host.Solve();
         }
 
-        private LayerComponent Layer(MaterialComponent material, double thickness)
+        public LayerComponent Layer(GH_Component material, double thickness)
         {
             var layer = Host.Add(new LayerComponent(), null, thickness);
             Host.Wire(material, 0, layer, 2);

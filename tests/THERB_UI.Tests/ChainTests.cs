@@ -170,15 +170,27 @@ namespace THERBUITests
         {
             var chain = new Chain(new GhHost());
             var writer = chain.Host.Add(new GenericFileWriterComponent());
-            foreach (var type in chain.Types.Values.Cast<GH_Component>().Append(chain.Window))
+            // a glass-sealed cavity at the Layer component's default division (2)
+            var argon = chain.Host.Add(new DetailedMaterialComponent(), "argon gap", null, 6, 0.016, 520.0, 1.78, null, null,
+                new Cavity { InteriorEmissivity = 0.84, ExteriorEmissivity = 0.1 });
+            var sealedGlazing = chain.Host.Add(new WindowTypeComponent(), "sealed glazing", 0.1, 0.9, 0.7, 0.9, 0.0, 0.0, null, 1.5);
+            foreach (var layer in new[] { chain.Layer(chain.Glass, 0.006), chain.Layer(argon, 0.012), chain.Layer(chain.Glass, 0.006) })
+            {
+                chain.Host.Wire(layer, 0, sealedGlazing, 7);
+            }
+            foreach (var type in chain.Types.Values.Cast<GH_Component>().Append(chain.Window).Append(sealedGlazing))
             {
                 chain.Host.Wire(type, 0, writer, 0);
             }
             chain.Host.Solve();
 
             var lines = File.ReadAllLines(chain.Host.PathOf("w.dat"));
-            Assert.Equal(7, lines.Count(l => l.EndsWith("serial number")));
+            Assert.Equal(8, lines.Count(l => l.EndsWith("serial number")));
             Assert.StartsWith("  7 6 0.10 0.70 0.90 0.90", lines.Single(l => l.StartsWith("  7 ")));
+            int sealedRow = Array.FindIndex(lines, l => l.StartsWith("  8 6 0.10 0.70 0.90 0.90"));
+            Assert.StartsWith("         2         6         2", lines[sealedRow + 1]);
+            Assert.StartsWith("         1         2         1", lines[sealedRow + 2]);
+            Assert.StartsWith("     0.000     0.840     0.000", lines[sealedRow + 10]);
             Assert.Equal((string)GhHost.Item(writer, 0), File.ReadAllText(chain.Host.PathOf("w.dat")));
         }
 

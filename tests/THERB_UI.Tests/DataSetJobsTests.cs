@@ -169,17 +169,22 @@ namespace THERBUITests
         {
             var host = new GhHost();
             Workbook(host.PathOf("windows.xlsx"), "window",
-                new object[] { 1, "float glass", "フロートガラス", null, "2:Transparency", 1.0, 750, 2500, 0, 0, 0.06, 0.84, 0.84, 0.84, 4.5, 9.3, 0, 1001 });
+                new object[] { 1, "float glass", "フロートガラス", null, "2:Transparency", 1.0, 750, 2500, 0, 0, 0.06, 0.84, 0.84, 0.84, 4.5, 9.3, 0, 1001 },
+                new object[] { 2, "argon gap", "アルゴン層", null, "6:GlassSealedCavity", 0.016, 520, 1.78, 0, 0, null, null, 0.84, 0.1, 2.5, 2.6, 0, 0 });
 
             var component = host.Add(new ExcelToWindowMaterialComponent(), "windows.xlsx", "window");
             host.Solve();
 
-            var glass = Assert.IsType<Transparency>(GhHost.Item(component, 0));
+            var materials = GhHost.Out(component, 0);
+            var glass = Assert.IsType<Transparency>(materials[0]);
             Assert.Equal("float glass", glass.Name);
             Assert.Equal(0.06, glass.Cavity.SolarAbsorptance);
             Assert.Equal(0.84, glass.Cavity.SolarTransmittance);
             Assert.Equal(9.3, glass.Cavity.ExteriorConvectiveCofficient);
             Assert.Equal(1001, glass.Cavity.Inflow);
+            var argon = Assert.IsType<GlassSealedCavity>(materials[1]);
+            Assert.Equal(new[] { 0.84, 0.1, 2.5, 2.6 }, new[] { argon.Cavity.InteriorEmissivity, argon.Cavity.ExteriorEmissivity,
+                argon.Cavity.InteriorConvectiveCofficient, argon.Cavity.ExteriorConvectiveCofficient });
             using var wb = new XLWorkbook(host.PathOf("windows.xlsx"));
             Assert.Equal(glass.Guid.ToString(), wb.Worksheet("window").Cell(1, 4).GetString());
         }

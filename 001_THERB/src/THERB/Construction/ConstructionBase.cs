@@ -77,8 +77,8 @@ namespace THERB.Construction
             ConstructionBase cloned = (ConstructionBase)MemberwiseClone();
             cloned.Layers = Layers.Select(l => new Layer
             {
-                Material = l.Material?.Clone(),
                 Division = l.Division,
+                Material = l.Material?.Clone(),
                 Thickness = l.Thickness
             }).ToList();
             return cloned;

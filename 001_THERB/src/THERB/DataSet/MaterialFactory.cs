@@ -130,6 +130,7 @@ namespace THERB.DataSet
                                         SolarTransmittance = double.Parse(values[colIndex++])
                                     };
                                 }
+                                else colIndex += solarAttributeCount;
                             }
 
                             if (values.Skip(colIndex).All(x => double.TryParse(x, out _)))
