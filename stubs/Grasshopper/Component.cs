@@ -21,8 +21,6 @@ namespace Grasshopper.Kernel
         // Item access: this iteration's item; list or tree access: every item. False when none.
         bool GetDataList<T>(int index, List<T> list);
 
-        bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
-
         bool SetData(int index, object data);
 
         bool SetDataList(int index, IEnumerable data);
@@ -430,28 +428,6 @@ namespace Grasshopper.Kernel
                 }
             }
             return any;
-        }
-
-        public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
-        {
-            tree = new GH_Structure<T>();
-            GH_Param input = Input(index);
-            if (input == null)
-            {
-                return false;
-            }
-            foreach (KeyValuePair<GH_Path, IGH_Goo> entry in input.VolatileData.Entries())
-            {
-                if (entry.Value == null)
-                {
-                    tree.Append(default(T), entry.Key);
-                }
-                else if (Cast(entry.Value, out T value))
-                {
-                    tree.Append(value, entry.Key);
-                }
-            }
-            return true;
         }
 
         public bool SetData(int index, object data)

@@ -64,24 +64,9 @@ namespace Grasshopper.Kernel.Data
     {
         private readonly SortedDictionary<GH_Path, List<T>> branches = new SortedDictionary<GH_Path, List<T>>();
 
-        public int PathCount
-        {
-            get { return branches.Count; }
-        }
-
         public int DataCount
         {
             get { return branches.Values.Sum(b => b.Count); }
-        }
-
-        public IList<GH_Path> Paths
-        {
-            get { return branches.Keys.ToList(); }
-        }
-
-        public IList<T> Branch(GH_Path path)
-        {
-            return branches.TryGetValue(path, out List<T> branch) ? branch : null;
         }
 
         public void Append(T data)

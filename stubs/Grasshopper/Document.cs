@@ -64,33 +64,6 @@ namespace Grasshopper.Kernel
             }
         }
 
-        // Removes an object and its wires.
-        public void RemoveObject(IGH_DocumentObject obj, bool update)
-        {
-            if (!(obj is GH_DocumentObject item) || !objects.Remove(obj))
-            {
-                return;
-            }
-            List<IGH_Param> outputs = item.OutputParams().ToList();
-            foreach (GH_DocumentObject other in Recipients(item).ToList())
-            {
-                foreach (IGH_Param input in other.InputParams())
-                {
-                    foreach (IGH_Param output in outputs)
-                    {
-                        input.RemoveSource(output);
-                    }
-                }
-            }
-            item.Expire();
-            item.RemovedFromDocument(this);
-            item.document = null;
-            if (update)
-            {
-                NewSolution(false);
-            }
-        }
-
         // Runs the callback, then a new solution, after the running solution
         // (or at the start of the next NewSolution when none is running).
         public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
@@ -189,11 +162,11 @@ namespace Grasshopper.Kernel
             bool waiting = false;
             foreach (GH_DocumentObject obj in order)
             {
-                if (!obj.Expired || obj.Locked)
+                if (!obj.Expired)
                 {
                     continue;
                 }
-                if (Upstream(obj).Any(u => u.Expired && !u.Locked))
+                if (Upstream(obj).Any(u => u.Expired))
                 {
                     waiting = true;
                     continue;
@@ -252,19 +225,11 @@ namespace Grasshopper.Kernel
 
 namespace Grasshopper.Kernel.Undo
 {
-    // Keeps the names of the recorded undo events; nothing is undone.
+    // Records nothing; nothing is undone.
     public class GH_UndoUtil
     {
-        private readonly List<string> records = new List<string>();
-
-        public IList<string> Records
-        {
-            get { return records.AsReadOnly(); }
-        }
-
         public void RecordAddObjectEvent(string name, IGH_DocumentObject obj)
         {
-            records.Add(name);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace GH_IO.Serialization
 
         void SetBoolean(string itemName, bool value);
 
-        void SetDouble(string itemName, double value);
-
         void SetString(string itemName, string value);
 
         void SetGuid(string itemName, Guid value);
@@ -39,9 +37,6 @@ namespace GH_IO.Serialization
         Guid GetGuid(string itemName);
 
         byte[] GetByteArray(string itemName);
-
-        // Null when there is no such chunk.
-        GH_IReader FindChunk(string name, int index);
     }
 
     // A named set of items and child chunks. A missing item reads as the type's default.
@@ -70,11 +65,6 @@ namespace GH_IO.Serialization
         }
 
         public void SetBoolean(string itemName, bool value)
-        {
-            items[itemName] = value;
-        }
-
-        public void SetDouble(string itemName, double value)
         {
             items[itemName] = value;
         }
@@ -136,11 +126,6 @@ namespace GH_IO.Serialization
         {
             byte[] value = Get<byte[]>(itemName, null);
             return value == null ? null : (byte[])value.Clone();
-        }
-
-        public GH_IReader FindChunk(string name, int index)
-        {
-            return chunks.FirstOrDefault(c => c.Name == name && c.Index == index);
         }
 
         private T Get<T>(string itemName, T missing)

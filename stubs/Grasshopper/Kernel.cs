@@ -262,11 +262,6 @@ namespace Grasshopper.Kernel
         // True until the object has been solved, and again after ExpireSolution.
         public bool Expired { get; internal set; } = true;
 
-        // A locked object is not solved.
-        public bool Locked { get; set; }
-
-        public bool Hidden { get; set; }
-
         public IGH_Attributes Attributes
         {
             get
@@ -309,18 +304,6 @@ namespace Grasshopper.Kernel
             }
         }
 
-        // The most severe level among the messages; Blank when there are none.
-        public GH_RuntimeMessageLevel RuntimeMessageLevel
-        {
-            get
-            {
-                lock (messages)
-                {
-                    return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key);
-                }
-            }
-        }
-
         public void ClearRuntimeMessages()
         {
             lock (messages)
@@ -338,10 +321,6 @@ namespace Grasshopper.Kernel
         {
         }
 
-        public virtual void RemovedFromDocument(GH_Document document)
-        {
-        }
-
         // Expires this object and everything downstream; with recompute, a new solution
         // follows (at once, or after the running one).
         public virtual void ExpireSolution(bool recompute)
@@ -352,10 +331,6 @@ namespace Grasshopper.Kernel
             {
                 doc.NewSolution(false);
             }
-        }
-
-        public void ExpirePreview(bool redraw)
-        {
         }
 
         public virtual bool Write(GH_IWriter writer)

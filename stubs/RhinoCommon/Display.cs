@@ -1,10 +1,9 @@
 // Stand-in for Rhino's RhinoCommon, written for THERB UI's build and tests
 // (only the members the project calls). This file: text objects, which only
 // hold what they are given, and a display pipeline that records what was drawn
-// so that the host can read or print it.
+// so that the host can read it.
 
 using System.Drawing;
-using System.Globalization;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 
@@ -75,8 +74,7 @@ namespace Rhino.Display
         }
     }
 
-    // Draws nothing: each call adds the object it was given to Drawn and a line
-    // describing the call (as it was at that moment) to DrawnDescriptions.
+    // Draws nothing: each call adds the object it was given to Drawn.
     public class DisplayPipeline
     {
         public DisplayPipeline()
@@ -85,35 +83,19 @@ namespace Rhino.Display
 
         public List<object> Drawn { get; } = new List<object>();
 
-        public List<string> DrawnDescriptions { get; } = new List<string>();
-
         public void DrawDot(TextDot dot, Color fillColor, Color textColor, Color borderColor)
         {
             Drawn.Add(dot);
-            DrawnDescriptions.Add(string.Format(CultureInfo.InvariantCulture,
-                "Dot \"{0}\" at {1}, font height {2}, fill {3}, text {4}, border {5}",
-                OneLine(dot?.Text), dot?.Point, dot?.FontHeight, fillColor.Name, textColor.Name, borderColor.Name));
         }
 
         public void Draw3dText(Text3d text, Color color)
         {
             Drawn.Add(text);
-            DrawnDescriptions.Add(string.Format(CultureInfo.InvariantCulture,
-                "Text3d \"{0}\" at {1}, normal {2}, x axis {3}, height {4}, {5}/{6}, color {7}",
-                OneLine(text?.Text), text?.TextPlane.Origin, text?.TextPlane.ZAxis, text?.TextPlane.XAxis,
-                text?.Height, text?.HorizontalAlignment, text?.VerticalAlignment, color.Name));
         }
 
         public void DrawCurve(Curve curve, Color color, int thickness)
         {
             Drawn.Add(curve);
-            DrawnDescriptions.Add(string.Format(CultureInfo.InvariantCulture,
-                "Curve {0}, color {1}, thickness {2}", curve, color.Name, thickness));
-        }
-
-        private static string OneLine(string text)
-        {
-            return (text ?? "").Replace("\r", "").Replace("\n", "\\n");
         }
     }
 
