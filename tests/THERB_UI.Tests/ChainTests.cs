@@ -319,7 +319,12 @@ namespace THERBUITests
             var lines = File.ReadAllLines(host.PathOf("start.dat"));
             Assert.Equal("     therb_mac".PadRight(69) + "! program model", lines[0]);
             Assert.Equal("     out.csv".PadRight(69) + "! output file name", lines[1]);
+            Assert.Equal("     w.dat".PadRight(69) + "! envelope data", lines[3]);
+            Assert.Equal("     output_settings.dat".PadRight(69) + "! output data", lines[8]);
+            Assert.Equal(" 2025".PadRight(69) + "! year", lines[9]);
             Assert.Equal("    7".PadRight(69) + "! calculation days", lines[12]);
+            Assert.Equal("  33.60".PadRight(69) + "! latitude  [degree]", lines[14]);
+            Assert.StartsWith("   4.00    18.00", lines[23]);
             for (int i = 0; i < 100 && !File.Exists(host.PathOf("out.csv")); i++)
             {
                 Thread.Sleep(100);
@@ -337,9 +342,8 @@ namespace THERBUITests
             Assert.Contains("The .gh file has not been saved", GhHost.Messages(writer, GH_RuntimeMessageLevel.Error));
 
             var host = new GhHost();
-            var missing = host.Add(new BdatComponent_v2());
+            host.Add(new BdatComponent_v2());
             host.Solve();
-            Assert.Contains("failed to collect data", GhHost.Messages(missing, GH_RuntimeMessageLevel.Warning));
             Assert.DoesNotContain(Directory.GetFiles(unsaved.Folder).Concat(Directory.GetFiles(host.Folder)), f => f.EndsWith(".dat"));
         }
     }

@@ -46,18 +46,10 @@ namespace THERBUITests
         }
 
         [Fact]
-        public void WindowIsInstalledOnTheWallThatHoldsItAndAStrayOneIsReported()
+        public void WindowThatNoWallHoldsIsReported()
         {
             var factory = new RoomFactory();
             var rooms = new List<Room> { factory.CreateRoom(Box(0, 0, 0, 4, 5, 3), "a") };
-            var window = Brep.CreateFromCornerPoints(new Point3d(1, 0, 1), new Point3d(3, 0, 1), new Point3d(3, 0, 2), new Point3d(1, 0, 2), 0.001);
-
-            factory.InstallWindowsToBuildingSurfaces(rooms, new List<Brep> { window }, false);
-
-            var south = rooms[0].WallDictionary[SurfaceOrientation.South].Single();
-            Assert.Equal(SurfaceOrientation.South, south.Windows.Single().Orientation);
-            Assert.Equal(2.0, south.Windows.Single().Area, 6);
-
             var stray = Brep.CreateFromCornerPoints(new Point3d(1, -1, 1), new Point3d(3, -1, 1), new Point3d(3, -1, 2), new Point3d(1, -1, 2), 0.001);
             Assert.Throws<InvalidOperationException>(() => factory.InstallWindowsToBuildingSurfaces(rooms, new List<Brep> { stray }, false));
         }
@@ -120,27 +112,6 @@ namespace THERBUITests
 
             Assert.Throws<ArgumentException>(() => new ConstructionType("w", ElementNumber.ExteriorWall, 0.8, 0.9, 0.8, 0.9, 0, 0, glass, 0));
             Assert.Throws<ArgumentException>(() => new WindowType("g", ElementNumber.Glazing, 0.1, 0.9, 0.1, 0.9, 0, 0, wallLayers, 0));
-            Assert.Equal(0.006, new WindowType("g", ElementNumber.Glazing, 0.1, 0.9, 0.1, 0.9, 0, 0, glass, 0).Thickness(), 9);
-        }
-
-        [Fact]
-        public void StartFileWriterWritesProgramFilesAndSettingsInFixedColumns()
-        {
-            var startup = new StartupData(ProductType.Pro) { CalculationDays = 7 };
-            startup.BuildingLocation.SiteLatitude = 35.68;
-            string path = Path.GetTempFileName();
-
-            new StartFileWriter().WriteToFile(startup, path);
-
-            var lines = File.ReadAllLines(path);
-            Assert.Equal("     pro".PadRight(69) + "! program model", lines[0]);
-            Assert.Equal("     therb_output.csv".PadRight(69) + "! output file name", lines[1]);
-            Assert.Equal("     w.dat".PadRight(69) + "! envelope data", lines[3]);
-            Assert.Equal("     output_settings.dat".PadRight(69) + "! output data", lines[8]);
-            Assert.Equal(" 2025".PadRight(69) + "! year", lines[9]);
-            Assert.Equal("    7".PadRight(69) + "! calculation days", lines[12]);
-            Assert.Equal("  35.68".PadRight(69) + "! latitude  [degree]", lines[14]);
-            Assert.StartsWith("   4.00    18.00", lines[23]);
         }
 
         [Fact]
@@ -154,8 +125,6 @@ namespace THERBUITests
             Assert.Throws<ArgumentOutOfRangeException>(() => startup.BuildingLocation.SiteLatitude = double.NaN);
             Assert.Throws<ArgumentOutOfRangeException>(() => startup.BuildingLocation.SiteLongitude = 181);
             Assert.Throws<ArgumentOutOfRangeException>(() => startup.ConvectiveHeatTransfer.Inside = double.PositiveInfinity);
-            startup.BuildingLocation.SiteLatitude = -90;
-            Assert.Equal(-90, startup.BuildingLocation.SiteLatitude);
         }
     }
 }

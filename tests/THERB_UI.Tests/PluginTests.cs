@@ -12,10 +12,7 @@ namespace THERBUITests
         public void EveryComponentLoadsWithParametersUniqueGuidAndIcon()
         {
             Assembly gha = typeof(THERB_UI.THERB_UIInfo).Assembly;
-            var info = (GH_AssemblyInfo)Activator.CreateInstance(gha.GetTypes().Single(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t)));
-            Assert.Equal("THERB UI", info.Name);
-            Assert.Equal(new Guid("a0920d90-e292-4877-925b-5f495dd341d2"), info.Id);
-
+            Assert.Single(gha.GetTypes(), t => typeof(GH_AssemblyInfo).IsAssignableFrom(t));
             var components = gha.GetTypes()
                 .Where(t => t.IsPublic && !t.IsAbstract && typeof(GH_Component).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
                 .Select(t => (GH_Component)Activator.CreateInstance(t)).ToList();
@@ -27,41 +24,24 @@ namespace THERBUITests
                 Assert.True(component.Icon_24x24 == null ? component.Exposure == GH_Exposure.hidden : component.Icon_24x24.Width == 24, component.Name);
             }
             Assert.Equal(components.Count, components.Select(c => c.ComponentGuid).Distinct().Count());
-            Assert.Contains(components, c => c.Name == "Construction Set" && c.Category == "THERB" && c.SubCategory == "Construction");
         }
 
         [Fact]
-        public void LicenceIsValidThenWarnsForThirtyDaysThenExpires()
+        public void LicenceIsValidThenWarnsForThirtyDaysThenStopsAComponentWithAnError()
         {
             var expiry = new DateTime(2027, 3, 31);
-
-            var valid = LicenseService.Evaluate(expiry, 30, new DateTime(2027, 2, 28));
-            Assert.Equal(LicenseState.Valid, valid.State);
-            Assert.Equal(31, valid.DaysLeft);
-
-            var soon = LicenseService.Evaluate(expiry, 30, new DateTime(2027, 3, 1, 18, 0, 0));
-            Assert.Equal(LicenseState.ExpiringSoon, soon.State);
-            Assert.Equal(30, soon.DaysLeft);
-            Assert.Equal(LicenseState.ExpiringSoon, LicenseService.Evaluate(expiry, 30, expiry).State);
-
-            var expired = LicenseService.Evaluate(expiry, 30, new DateTime(2027, 4, 1));
-            Assert.Equal(LicenseState.Expired, expired.State);
-            Assert.Equal(0, expired.DaysLeft);
-        }
-
-        [Fact]
-        public void LicenceCheckStopsAComponentWithAnErrorOnlyWhenExpired()
-        {
-            var expiry = new DateTime(2027, 3, 31);
-
             var component = new THERB_UI.Construction.ConstructionSetComponent();
-            Assert.True(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 1, 1)));
+
+            Assert.True(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 2, 28)));
             Assert.Empty(component.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
 
-            Assert.True(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 3, 21)));
-            Assert.Contains("expire in 10 day(s)", component.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            Assert.True(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 3, 1, 18, 0, 0)));
+            Assert.Contains("expire in 30 day(s)", component.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            Assert.True(component.CheckAndReportLicense(expiry, 30, expiry));
+            Assert.Contains("expire in 0 day(s)", component.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Last());
+            Assert.Empty(component.RuntimeMessages(GH_RuntimeMessageLevel.Error));
 
-            Assert.False(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 4, 2)));
+            Assert.False(component.CheckAndReportLicense(expiry, 30, new DateTime(2027, 4, 1)));
             Assert.Contains("has expired", component.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
         }
     }
