@@ -1,6 +1,6 @@
 // Stand-in for Grasshopper, written for THERB UI's build and tests.
 // This file: the document (objects, saving, the solver and scheduled solutions),
-// Grasshopper.Instances and the undo record.
+// Grasshopper.Instances and an undo utility that records nothing.
 
 using GH_IO.Serialization;
 using Grasshopper.GUI.Canvas;
