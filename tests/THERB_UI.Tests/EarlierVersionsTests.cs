@@ -54,7 +54,7 @@ namespace THERBUITests
         [Fact]
         public void StartFileV2WritesTStartAndV1WritesShiftJisTDat()
         {
-            var host = new GhHost();
+            var host = new GhHost(decimalComma: true);
             foreach (var file in new[] { "weather.dat", "w.dat", "b.dat", "r.dat", "s.dat", "a.dat", "o.dat" })
             {
                 File.WriteAllText(host.PathOf(file), "x");
@@ -68,12 +68,13 @@ namespace THERBUITests
             Assert.StartsWith("tstart ", File.ReadLines(host.PathOf("start.dat")).First().Trim());
             string tdat = (string)GhHost.Item(v1, 0);
             Assert.Equal(tdat, File.ReadAllText(host.PathOf("t.dat"), Encoding.GetEncoding("shift_jis")));
+            Assert.Contains("緯度(°)           - 33.607", tdat);
         }
 
         [Fact]
         public void OldBdatComponentGivesTheFixedColumnText()
         {
-            var chain = new Chain(new GhHost()).WithBuilding();
+            var chain = new Chain(new GhHost(decimalComma: true)).WithBuilding();
             var bdat = chain.Host.Add(new BdatComponent());
             chain.Host.Wire(chain.Building, 0, bdat, 0);
             chain.Host.Solve();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Grasshopper;
 using Grasshopper.GUI.Canvas;
@@ -13,11 +14,13 @@ namespace THERBUITests
 
         public string Folder { get; }
 
-        private readonly bool save;
+        private readonly bool save, decimalComma;
 
-        public GhHost(bool save = true)
+        // decimalComma: solves as on a system whose numbers take a decimal comma.
+        public GhHost(bool save = true, bool decimalComma = false)
         {
             this.save = save;
+            this.decimalComma = decimalComma;
             Folder = Path.Combine(Path.GetTempPath(), "therb_ui_tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             Instances.ActiveCanvas = new GH_Canvas { Document = Doc };
@@ -57,7 +60,16 @@ namespace THERBUITests
             {
                 Doc.Save(Path.Combine(Folder, "test.gh"));
             }
-            Doc.NewSolution(false);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = decimalComma ? new CultureInfo("de-DE") : culture;
+            try
+            {
+                Doc.NewSolution(false);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         public static List<object> Out(GH_Component component, int output)

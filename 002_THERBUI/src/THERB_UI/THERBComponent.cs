@@ -2,6 +2,7 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Resources;
 using System.Security.Permissions;
@@ -400,18 +401,18 @@ namespace THERB_UI
                 sb.AppendLine("\\------------------\\ -------i（0：無し，1：簡易（吸放湿無し）2：詳細（吸放湿有り）");
                 sb.AppendLine($"湿度計算の有無     - {ham_calc_mode.ToString().PadLeft(7)}");
                 sb.AppendLine("\\------------------\\ ---.-- - \\（計算地域等の基本データ）");
-                sb.AppendLine($"緯度(°)           - {lat.ToString("0.0##").PadLeft(6)}");
-                sb.AppendLine($"経度(°)           - {lng.ToString("0.0##").PadLeft(6)}");
-                sb.AppendLine($"建物方位角(°)     - {building_direction.ToString("0.0##").PadLeft(5)}");
-                sb.AppendLine($"地表面日射吸収率   - {ground_solar_absorptance.ToString("0.0##").PadLeft(5)}");
-                sb.AppendLine($"地表面長波放射率   - {ground_longwave_emissivity.ToString("0.0##").PadLeft(5)}");
+                sb.AppendLine($"緯度(°)           - {lat.ToString("0.0##", CultureInfo.InvariantCulture).PadLeft(6)}");
+                sb.AppendLine($"経度(°)           - {lng.ToString("0.0##", CultureInfo.InvariantCulture).PadLeft(6)}");
+                sb.AppendLine($"建物方位角(°)     - {building_direction.ToString("0.0##", CultureInfo.InvariantCulture).PadLeft(5)}");
+                sb.AppendLine($"地表面日射吸収率   - {ground_solar_absorptance.ToString("0.0##", CultureInfo.InvariantCulture).PadLeft(5)}");
+                sb.AppendLine($"地表面長波放射率   - {ground_longwave_emissivity.ToString("0.0##", CultureInfo.InvariantCulture).PadLeft(5)}");
                 sb.AppendLine("\\------------------\\ -----.- \\（計算時間間隔）");
-                sb.AppendLine($"計算時間間隔(secs) - {time_step.ToString().PadLeft(5)}");
+                sb.AppendLine($"計算時間間隔(secs) - {time_step.ToString(CultureInfo.InvariantCulture).PadLeft(5)}");
                 sb.AppendLine("\\------------------\\ ---.-- - \\（0：毎時計算，W / m2K）");
-                sb.AppendLine($"対流熱伝達率inside - {inside_heat_transfer_coefficient.ToString("0.0#").PadLeft(5)}");
-                sb.AppendLine($"           outside - {outside_heat_transfer_coefficient.ToString("0.0#").PadLeft(5)}");
-                sb.AppendLine($"放射熱伝達率inside - {inside_radiation_transfer_coefficient.ToString("0.0#").PadLeft(5)}");
-                sb.AppendLine($"           outside - {outside_radiation_transfer_coefficient.ToString("0.0#").PadLeft(5)}");
+                sb.AppendLine($"対流熱伝達率inside - {inside_heat_transfer_coefficient.ToString("0.0#", CultureInfo.InvariantCulture).PadLeft(5)}");
+                sb.AppendLine($"           outside - {outside_heat_transfer_coefficient.ToString("0.0#", CultureInfo.InvariantCulture).PadLeft(5)}");
+                sb.AppendLine($"放射熱伝達率inside - {inside_radiation_transfer_coefficient.ToString("0.0#", CultureInfo.InvariantCulture).PadLeft(5)}");
+                sb.AppendLine($"           outside - {outside_radiation_transfer_coefficient.ToString("0.0#", CultureInfo.InvariantCulture).PadLeft(5)}");
 
                 using (StreamWriter sw = new StreamWriter(startup_path, false, Encoding.GetEncoding("shift_jis")))
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -86,17 +87,17 @@ namespace THERB.FileWriter
             sb.AppendLine(BuildFixedColumnLine(startup.StartDate.Day.ToString().PadLeft(5) ?? "", "start day", leftIndent));
             sb.AppendLine(BuildFixedColumnLine(startup.CalculationDays.ToString().PadLeft(5) ?? "", "calculation days", leftIndent));
             sb.AppendLine(BuildFixedColumnLine(startup.PreCalculationDays.ToString().PadLeft(5) ?? "", "run-up days", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.SiteLatitude.ToString("0.00").PadLeft(7)?? "", "latitude  [degree]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.SiteLongitude.ToString("0.00").PadLeft(7) ?? "", "longitude [degree]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.MeridianLongitude.ToString("0.00").PadLeft(7) ?? "", "longitude of standard time point [degree]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.Orientation.ToString("0.00").PadLeft(7) ?? "", "reference direction [degree]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.GroundSurface.SolarAbsorptance.ToString("0.00").PadLeft(7) ?? "", "solar absorptance of ground surface", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.GroundSurface.LongwaveEmissivity.ToString("0.00").PadLeft(7) ?? "", "emissivity of ground surface", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.TimeInterval.ToString("0.00").PadLeft(7) ?? "", "time interval [sec]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.InitialTemperature.ToString("0.00").PadLeft(7) ?? "", "initial temperature [celsius deg]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.InitialRelativeHumidity.ToString("0.00").PadLeft(7) ?? "", "initial relative humidity [%]", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.ConvectiveHeatTransfer.Inside.ToString("0.00").PadLeft(7) + startup.ConvectiveHeatTransfer.Outside.ToString("0.00").PadLeft(9), "set-values of convective heat transfer coefficient [W/(m2 K)] (i = 1:inside, 2:outside)", leftIndent));
-            sb.AppendLine(BuildFixedColumnLine(startup.RadiativeHeatTransfer.Inside.ToString("0.00").PadLeft(7) + startup.RadiativeHeatTransfer.Outside.ToString("0.00").PadLeft(9), "set-values of radiative  heat transfer coefficient [W/(m2 K)] (i = 1:inside, 2:outside)\r\n", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.SiteLatitude.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7)?? "", "latitude  [degree]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.SiteLongitude.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "longitude [degree]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.MeridianLongitude.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "longitude of standard time point [degree]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.BuildingLocation.Orientation.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "reference direction [degree]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.GroundSurface.SolarAbsorptance.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "solar absorptance of ground surface", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.GroundSurface.LongwaveEmissivity.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "emissivity of ground surface", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.TimeInterval.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "time interval [sec]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.InitialTemperature.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "initial temperature [celsius deg]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.InitialRelativeHumidity.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) ?? "", "initial relative humidity [%]", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.ConvectiveHeatTransfer.Inside.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) + startup.ConvectiveHeatTransfer.Outside.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(9), "set-values of convective heat transfer coefficient [W/(m2 K)] (i = 1:inside, 2:outside)", leftIndent));
+            sb.AppendLine(BuildFixedColumnLine(startup.RadiativeHeatTransfer.Inside.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(7) + startup.RadiativeHeatTransfer.Outside.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(9), "set-values of radiative  heat transfer coefficient [W/(m2 K)] (i = 1:inside, 2:outside)\r\n", leftIndent));
 
             return sb.ToString();
         }

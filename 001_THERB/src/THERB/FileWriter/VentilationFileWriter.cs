@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -73,7 +74,7 @@ namespace THERB.FileWriter
                                 ventRate *= room.Volume;
                             }
 
-                            weekday.Append($"{ventRate,10:F3}");
+                            weekday.Append(FormattableString.Invariant($"{ventRate,10:F3}"));
                         }
                         sb.AppendLine(weekday.ToString());
                     }
@@ -97,7 +98,7 @@ namespace THERB.FileWriter
                             {
                                 ventRate = ventRate * room.Volume;
                             }
-                            weekend.Append($"{ventRate,10:F3}");
+                            weekend.Append(FormattableString.Invariant($"{ventRate,10:F3}"));
                         }
                         sb.AppendLine(weekend.ToString());
                     }

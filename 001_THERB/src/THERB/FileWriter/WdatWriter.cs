@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -42,10 +43,10 @@ namespace THERB.FileWriter
                     string dataline = ctr.ToString().PadLeft(3, ' ') + " " + (int)construction.ElementNumber;
                     ctr += 1;
 
-                    dataline += " " + construction.InsideSolarAbsorptance.ToString("0.00").PadLeft(4, ' ');
-                    dataline += " " + construction.OutsideSolarAbsorptance.ToString("0.00").PadLeft(4, ' ');
-                    dataline += " " + construction.InsideLongwaveEmissivity.ToString("0.00").PadLeft(4, ' ');
-                    dataline += " " + construction.OutsideLongwaveEmissivity.ToString("0.00").PadLeft(4, ' ');
+                    dataline += " " + construction.InsideSolarAbsorptance.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(4, ' ');
+                    dataline += " " + construction.OutsideSolarAbsorptance.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(4, ' ');
+                    dataline += " " + construction.InsideLongwaveEmissivity.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(4, ' ');
+                    dataline += " " + construction.OutsideLongwaveEmissivity.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(4, ' ');
                     if (dataline.Length < 208) {
                         dataline = dataline.PadRight(208, ' ');
                     }
@@ -56,10 +57,10 @@ namespace THERB.FileWriter
 
                     AppendLayerProperty(sb, construction.Layers, l => ((int)l!.Material!.Classification!).ToString(), "0", "classification(1:opaque, 2:transparency, 3: cavity regarded as wall, 4:air.cav., 5:v.cav., 6:g.cav., 7:sheet, 8:film or low - e, 9:w.shade, 10:venetian blind, 11:others)");
                     AppendLayerProperty(sb, construction.Layers, l => l?.Division.ToString(), "0", "division");
-                    AppendLayerProperty(sb, construction.Layers, l => $"{l?.Thickness:0.000}", "0.0", "thickness       [m]");
-                    AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Conductivity.ToString("0.000"), "0.0", "conductivity    [W/m K]");
-                    AppendLayerProperty(sb, construction.Layers, l => $"{l?.Material?.SpecificHeat:0.0}", "0.0", "specific heat   [J/kg K]");
-                    AppendLayerProperty(sb, construction.Layers, l => $"{l?.Material?.SpecificWeight:0.0}", "0.0", "specific weight [kg/m3]");
+                    AppendLayerProperty(sb, construction.Layers, l => FormattableString.Invariant($"{l?.Thickness:0.000}"), "0.0", "thickness       [m]");
+                    AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Conductivity.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "conductivity    [W/m K]");
+                    AppendLayerProperty(sb, construction.Layers, l => FormattableString.Invariant($"{l?.Material?.SpecificHeat:0.0}"), "0.0", "specific heat   [J/kg K]");
+                    AppendLayerProperty(sb, construction.Layers, l => FormattableString.Invariant($"{l?.Material?.SpecificWeight:0.0}"), "0.0", "specific weight [kg/m3]");
 
                     bool hasCavity = false;
                     if (construction.Layers.Any(l => l.Material.Classification == Classification.AirCavity || l.Material.Classification == Classification.VentilatedCavity || l.Material.Classification == Classification.GlassSealedCavity))
@@ -70,7 +71,7 @@ namespace THERB.FileWriter
 
                     if (hasCavity)
                     {
-                        sb.Append(construction.CavityHeight.ToString("0.0").PadLeft(10, ' '));
+                        sb.Append(construction.CavityHeight.ToString("0.0", CultureInfo.InvariantCulture).PadLeft(10, ' '));
                         sb.Append(new string(' ', 190));
                         string comment = "cavity height   [m]";
                         sb.Append($"         {comment}");
@@ -91,15 +92,15 @@ namespace THERB.FileWriter
 
                             if (construction.Layers.Count > 1)
                             {
-                                AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.SolarAbsorptance.ToString("0.000"), "0.0", "solar absorptance");
-                                AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.SolarTransmittance.ToString("0.000"), "0.0", "solar transmittance");
+                                AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.SolarAbsorptance.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "solar absorptance");
+                                AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.SolarTransmittance.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "solar transmittance");
                             }
                         }
-                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.InteriorEmissivity.ToString("0.000"), "0.0", "interior emissivity of cavity");
-                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.ExteriorEmissivity.ToString("0.000"), "0.0", "exterior emissivity of cavity");
-                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.InteriorConvectiveCofficient.ToString("0.000"), "0.0", "interior convective coefficient [W/m2 K]");
-                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.ExteriorConvectiveCofficient.ToString("0.000"), "0.0", "exterior convective coefficient [W/m2 K]");
-                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.AirFlowVelocity.ToString("0.000"), "0.0", "air flow velocity [m/s]");
+                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.InteriorEmissivity.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "interior emissivity of cavity");
+                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.ExteriorEmissivity.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "exterior emissivity of cavity");
+                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.InteriorConvectiveCofficient.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "interior convective coefficient [W/m2 K]");
+                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.ExteriorConvectiveCofficient.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "exterior convective coefficient [W/m2 K]");
+                        AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.AirFlowVelocity.ToString("0.000", CultureInfo.InvariantCulture), "0.0", "air flow velocity [m/s]");
                         AppendLayerProperty(sb, construction.Layers, l => l?.Material?.Cavity.Inflow.ToString(), "0", "inflow from room or outdoor (= 1001 or 1002)");
                     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -142,15 +143,15 @@ namespace THERB.FileWriter
 
             string roomStr = "Room";
             roomStr = roomStr + room.No.ToString().PadLeft(8);
-            roomStr = roomStr + min.X.ToString("0.000").PadLeft(9);
-            roomStr = roomStr + min.Y.ToString("0.000").PadLeft(8);
-            roomStr = roomStr + min.Z.ToString("0.000").PadLeft(8);
-            roomStr = roomStr + max.X.ToString("0.000").PadLeft(8);
-            roomStr = roomStr + max.Y.ToString("0.000").PadLeft(8);
-            roomStr = roomStr + max.Z.ToString("0.000").PadLeft(8);
-            roomStr = roomStr + room.Volume.ToString("0.000").PadLeft(10);
-            roomStr = roomStr + room.ThermalCapacity?.ToString("0.000")?.PadLeft(12);
-            roomStr = roomStr + room.HumidityCapacity?.ToString("0.0000")?.PadLeft(10);
+            roomStr = roomStr + min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9);
+            roomStr = roomStr + min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8);
+            roomStr = roomStr + min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8);
+            roomStr = roomStr + max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8);
+            roomStr = roomStr + max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8);
+            roomStr = roomStr + max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8);
+            roomStr = roomStr + room.Volume.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10);
+            roomStr = roomStr + room.ThermalCapacity?.ToString("0.000", CultureInfo.InvariantCulture)?.PadLeft(12);
+            roomStr = roomStr + room.HumidityCapacity?.ToString("0.0000", CultureInfo.InvariantCulture)?.PadLeft(10);
 
 
             return roomStr;
@@ -166,9 +167,9 @@ namespace THERB.FileWriter
             roomStr = room.No.ToString()!.PadLeft(11) ?? "";
             strBuilder.AppendLine(FormatDataWithComment(roomStr, "room number"));
 
-            roomStr = room.Volume.ToString("0.000").PadLeft(15);
-            roomStr = roomStr + room.ThermalCapacity?.ToString("0.000")?.PadLeft(10);
-            roomStr = roomStr + room.HumidityCapacity?.ToString("0.0000")?.PadLeft(10);
+            roomStr = room.Volume.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(15);
+            roomStr = roomStr + room.ThermalCapacity?.ToString("0.000", CultureInfo.InvariantCulture)?.PadLeft(10);
+            roomStr = roomStr + room.HumidityCapacity?.ToString("0.0000", CultureInfo.InvariantCulture)?.PadLeft(10);
             strBuilder.AppendLine(FormatDataWithComment(roomStr, "room volume(m3), heat capacity(kJ/m3_K), moisture capacity(kg/(m3_kg/kg'))"));
 
             return strBuilder;
@@ -232,9 +233,9 @@ namespace THERB.FileWriter
                 {
 
                     counter++;
-                    var polyStr = vertex.X.ToString("0.000").PadLeft(15) +
-                                 vertex.Y.ToString("0.000").PadLeft(10) +
-                                 vertex.Z.ToString("0.000").PadLeft(10);
+                    var polyStr = vertex.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(15) +
+                                 vertex.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10) +
+                                 vertex.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10);
                     surfStr.AppendLine(FormatDataWithComment(polyStr, $"{counter}_x,y,z coordinates(m)"));
 
                 }
@@ -252,12 +253,12 @@ namespace THERB.FileWriter
                         azimuth = 0.0;
                     }
                     double slope = surf.Slope;
-                    var azimuthAndSlope = azimuth.ToString("0.000").PadLeft(15) +
-                                         slope.ToString("0.000").PadLeft(10);
+                    var azimuthAndSlope = azimuth.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(15) +
+                                         slope.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10);
                     surfStr.AppendLine(FormatDataWithComment(azimuthAndSlope, "azimuth angle, inclination angle"));
 
                     // Geometry(5)
-                    surfStr.AppendLine(FormatDataWithComment(surf.Area.ToString("0.000").PadLeft(15) ?? "", "area(m2)"));
+                    surfStr.AppendLine(FormatDataWithComment(surf.Area.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(15) ?? "", "area(m2)"));
 
                     // Structure(7)
                     string structureStr;

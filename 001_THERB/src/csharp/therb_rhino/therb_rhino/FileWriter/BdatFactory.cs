@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Rhino.Geometry;
 using System.Text;
 using THERB.Room;
@@ -117,9 +118,9 @@ namespace THERB.FileWriter
             var max = bbox.Max * UnitScale;
             
             string roomStr = $"Room{room.No.ToString().PadLeft(8)}";
-            roomStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            roomStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            roomStr += $"{room.Volume.ToString("0.000").PadLeft(10)}{18.8.ToString("0.000").PadLeft(12)}{16.7.ToString("0.0000").PadLeft(10)}\n";
+            roomStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            roomStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            roomStr += $"{room.Volume.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10)}{18.8.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(12)}{16.7.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(10)}\n";
 
             return roomStr;
         }
@@ -137,9 +138,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             exWallStr += "Ex-wall" + $"{surf.No.ToString().PadLeft(5)}";
-            exWallStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            exWallStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            exWallStr += $"{surf.Slope.ToString("0.00").PadLeft(8)}{surf.Area.ToString("0.0000").PadLeft(14)}{0.ToString("0").PadLeft(5)}\n";
+            exWallStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            exWallStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            exWallStr += $"{surf.Slope.ToString("0.00", CultureInfo.InvariantCulture).PadLeft(8)}{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14)}{0.ToString("0").PadLeft(5)}\n";
             exWallStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "   overhang No.    0       wing1 No.   0    wing2 No.   0\n";
 
             // Windows associated with Exterior wall must be in this order or else THERB won't recognize windows for exterior wall.
@@ -174,9 +175,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             windowStr += "Window" + $"{window?.No.ToString().PadLeft(6)}";
-            windowStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            windowStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            windowStr += $"{window.Slope.ToString("0.0").PadLeft(8)}{window.Area.ToString("0.0000").PadLeft(14)}\n";
+            windowStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            windowStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            windowStr += $"{window.Slope.ToString("0.0", CultureInfo.InvariantCulture).PadLeft(8)}{window.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14)}\n";
             windowStr += "   structure No." + $"{window?.WindowType?.No.ToString().PadLeft(5)}" + "   overhang No.    0       wing1 No.   0    wing2 No.   0\n";
 
             return windowStr;
@@ -195,9 +196,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             inWallStr += "In-wall" + $"{surf.No.ToString().PadLeft(5)}";
-            inWallStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            inWallStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            inWallStr += $"{surf.Area.ToString("0.0000").PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
+            inWallStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            inWallStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            inWallStr += $"{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
             inWallStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "\n";
 
             inWallStr += "   in-door   No. ";
@@ -231,9 +232,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             inDoorStr += "In-door" + $"{surf.No.ToString().PadLeft(5)}";
-            inDoorStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            inDoorStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            inDoorStr += $"{surf.Area.ToString("0.0000").PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
+            inDoorStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            inDoorStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            inDoorStr += $"{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
             inDoorStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "\n";
 
             return inDoorStr;
@@ -252,9 +253,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             flrAndClngStr += "flr&cling" + $"{surf.No.ToString().PadLeft(3)}";
-            flrAndClngStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            flrAndClngStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            flrAndClngStr += $"{surf.Area.ToString("0.0000").PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
+            flrAndClngStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            flrAndClngStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            flrAndClngStr += $"{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(22)}{0.ToString("0").PadLeft(5)}\n";
             flrAndClngStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "\n";
 
             return flrAndClngStr;
@@ -273,10 +274,10 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             roofStr += "Roof" + $"{surf.No.ToString().PadLeft(8)}";
-            roofStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}";
-            roofStr += $"{max.X.ToString("0.000").PadLeft(16)}{max.Y.ToString("0.000").PadLeft(8)}";
-            roofStr += $"{surf.Azimuth.ToString("0.000").PadLeft(8)}{surf.Slope.ToString("0.000").PadLeft(10)}";
-            roofStr += $"{surf.Area.ToString("0.0000").PadLeft(12)}{0.ToString("0").PadLeft(5)}\n";
+            roofStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            roofStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(16)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            roofStr += $"{surf.Azimuth.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{surf.Slope.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10)}";
+            roofStr += $"{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(12)}{0.ToString("0").PadLeft(5)}\n";
             roofStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "\n";
 
             return roofStr;
@@ -295,9 +296,9 @@ namespace THERB.FileWriter
             max *= UnitScale;
 
             groundStr += "Ground" + $"{surf.No.ToString().PadLeft(6)}";
-            groundStr += $"{min.X.ToString("0.000").PadLeft(9)}{min.Y.ToString("0.000").PadLeft(8)}{min.Z.ToString("0.000").PadLeft(8)}";
-            groundStr += $"{max.X.ToString("0.000").PadLeft(8)}{max.Y.ToString("0.000").PadLeft(8)}{max.Z.ToString("0.000").PadLeft(8)}";
-            groundStr += $"{surf.Slope.ToString("0.000").PadLeft(10)}{surf.Area.ToString("0.0000").PadLeft(12)}{0.ToString("0").PadLeft(5)}\n";
+            groundStr += $"{min.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(9)}{min.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{min.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            groundStr += $"{max.X.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Y.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}{max.Z.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(8)}";
+            groundStr += $"{surf.Slope.ToString("0.000", CultureInfo.InvariantCulture).PadLeft(10)}{surf.Area.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(12)}{0.ToString("0").PadLeft(5)}\n";
             groundStr += "   structure No." + $"{surf?.ConstructionType?.No.ToString().PadLeft(5)}" + "\n";
 
             return groundStr;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -106,7 +107,7 @@ namespace THERB.FileWriter
                     T value = valueSelector(hourlySchedules[hour]);
                     if (format != null && value is IFormattable formattable)
                     {
-                        row.Append($"{formattable.ToString(format, null),7}");
+                        row.Append($"{formattable.ToString(format, CultureInfo.InvariantCulture),7}");
                     }
                     else
                     {
