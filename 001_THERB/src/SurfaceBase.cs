@@ -111,7 +111,7 @@ namespace THERB.Room
                 }
             }
 
-            Rhino.Geometry.Polyline[] nakedEdges = combinedMesh.GetNakedEdges();
+            Rhino.Geometry.Polyline[] nakedEdges = combinedMesh.GetNakedEdges() ?? new Rhino.Geometry.Polyline[0];
 
             List<Rhino.Geometry.Point3d> meshVertices = new List<Rhino.Geometry.Point3d>();
 

@@ -101,6 +101,15 @@ namespace THERBUITests
             Assert.Equal("door", shared.InteriorDoors.Single().ConstructionType.Name);
             Assert.Equal("double glazing", building.Rooms[0].GetWindowSurfaces().Single().WindowType.Name);
             Assert.Equal(1, building.Shadings.Single().No);
+
+            // a clone's shadings and modes are its own
+            var clone = building.Clone();
+            clone.Shadings.Clear();
+            clone.MonthlyModes[0] = MonthlyAirConditionMode.Cooling;
+            clone.WeeklyOperation[0] = true;
+            Assert.Single(building.Shadings);
+            Assert.Equal(default, building.MonthlyModes[0]);
+            Assert.False(building.WeeklyOperation[0]);
         }
 
         [Fact]
@@ -145,6 +154,10 @@ namespace THERBUITests
 
             Assert.Equal("office", scheduleType.Name);
             Assert.Equal(100.0, scheduleType.Schedule.Weekend.HourlySchedules[23].HeatGain);
+
+            // a room clones its schedules, empty ones too
+            Assert.Null(new RoomSchedule().CloneTyped().Weekend);
+            Assert.Empty(new DailySchedule().CloneTyped().HourlySchedules);
         }
 
         [Fact]

@@ -152,6 +152,7 @@ namespace THERB.Construction
         /// <summary>
         /// 言語ごとの名前を保存した辞書
         /// </summary>
+        [XmlIgnore]
         public Dictionary<string, string> MultilingualName { get; set; } = new Dictionary<string, string>();
 
 

@@ -30,7 +30,7 @@ namespace THERB.Schedule
             var hourlySchedules = HourlySchedules?.Select(setting=>setting.CloneTyped()).ToList();
             if (hourlySchedules == null)
                 hourlySchedules = new List<HourlySchedule>();
-            return new DailySchedule(hourlySchedules);
+            return new DailySchedule { HourlySchedules = hourlySchedules };
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace THERB.Schedule
             var weekday = Weekday?.CloneTyped();
             var weekend = Weekend?.CloneTyped();
 
-            return new RoomSchedule(weekday, weekend);
+            return new RoomSchedule { Weekday = weekday, Weekend = weekend };
         }
 
         /// <summary>

@@ -22,10 +22,10 @@ namespace THERB.Room
         public List<Shading> Shadings { get; set; } = new List<Shading>();
 
         // Add monthly air condition modes support (12 months)
-        public MonthlyAirConditionMode[] MonthlyModes { get; } = new MonthlyAirConditionMode[12];
+        public MonthlyAirConditionMode[] MonthlyModes { get; private set; } = new MonthlyAirConditionMode[12];
 
         // Add weekly operation schedule support (7 days)
-        public bool[] WeeklyOperation { get; } = new bool[7];
+        public bool[] WeeklyOperation { get; private set; } = new bool[7];
 
         /// <summary>
         /// default constructor
@@ -47,6 +47,9 @@ namespace THERB.Room
         {
             Building cloned = (Building)MemberwiseClone();
             cloned.Rooms = this.Rooms.Clone();
+            cloned.Shadings = new List<Shading>(this.Shadings);
+            cloned.MonthlyModes = (MonthlyAirConditionMode[])this.MonthlyModes.Clone();
+            cloned.WeeklyOperation = (bool[])this.WeeklyOperation.Clone();
             return cloned;
         }
 
