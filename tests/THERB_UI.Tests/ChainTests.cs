@@ -41,12 +41,23 @@ namespace THERBUITests
         [Fact]
         public void ConstructionTypeGivesItsElementAndLayers()
         {
-            var roof = (ConstructionType)GhHost.Item(new Chain(new GhHost()).Types[4], 0);
+            var chain = new Chain(new GhHost());
+            var roof = (ConstructionType)GhHost.Item(chain.Types[4], 0);
 
             Assert.Equal("roof", roof.Name);
             Assert.Equal(ElementNumber.Roof, roof.ElementNumber);
             Assert.Equal(0.15, roof.Thickness(), 9);
             Assert.Equal("concrete", roof.Layers.Single().Material.Name);
+
+            // glazing (6) or a number outside 1..7 gives an error and no construction type
+            foreach (int element in new[] { 6, 8 })
+            {
+                var refused = chain.Host.Add(new ConstructionTypeComponent(), "refused", element, 0.8, 0.9, 0.8, 0.9, 0.0, 0.0);
+                chain.Host.Wire(chain.Layer(chain.Concrete, 0.15), 0, refused, 8);
+                chain.Host.Solve();
+                Assert.NotEmpty(GhHost.Messages(refused, GH_RuntimeMessageLevel.Error));
+                Assert.Empty(GhHost.Out(refused, 0));
+            }
         }
 
         [Fact]

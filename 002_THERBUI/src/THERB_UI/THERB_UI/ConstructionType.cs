@@ -41,10 +41,12 @@ namespace THERB_UI.Construction
             if (elementNumber < 1 || elementNumber > 7)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Element number must be between 1 and 7.");
+                return;
             }
             else if (elementNumber == 6)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Element number 6(Glazing) can not be specified for construction type.");
+                return;
             }
 
             double insideSolarAbs = 0.0;

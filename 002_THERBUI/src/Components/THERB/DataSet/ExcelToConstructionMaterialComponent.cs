@@ -44,7 +44,7 @@ namespace THERB_UI.DataSet
             {
                 return;
             }
-            filePath = Path.Combine(Path.GetDirectoryName(OnPingDocument().FilePath), filePath);
+            filePath = Path.Combine(Path.GetDirectoryName(OnPingDocument().FilePath) ?? "", filePath);
             string sheetName = "";
             if (!DA.GetData(1, ref sheetName))
             {

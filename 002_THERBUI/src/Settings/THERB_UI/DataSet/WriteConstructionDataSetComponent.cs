@@ -78,7 +78,7 @@ namespace THERB_UI.DataSet
 
             try
             {
-                Task.Run(() => SerializeConstructionDataSet(constructionDataSet, filePath).Wait());
+                SerializeConstructionDataSet(constructionDataSet, filePath).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {

@@ -58,7 +58,7 @@ namespace THERB_UI.DataSet
 
             try
             {
-                Task.Run(() => SerializeMaterialDataSet(materialDataSet, filePath).Wait());
+                SerializeMaterialDataSet(materialDataSet, filePath).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
