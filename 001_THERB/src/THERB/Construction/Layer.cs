@@ -197,7 +197,7 @@ namespace THERB.Construction
                 case Classification.WindowShade:
                 case Classification.VenetianBlind:
                 case Classification.Others:
-                    return Convert.ToDouble(thickness) >= 0;
+                    return thickness >= 0;
                 default:
                     throw new ArgumentException($"Unknown material classification: {classification}");
             }

@@ -79,7 +79,7 @@ namespace THERB.DataSet
                     var classificationText = ws.Cell(row, classificationCol).Value.ToString();
                     if (!string.IsNullOrEmpty(classificationText) &&
                         int.TryParse(classificationText.Split(':')[0], out int classificationValue) &&
-                        classificationValue >= 1 && classificationValue <= 11)
+                        classificationValue >= (int)Classification.Opaque && classificationValue <= (int)Classification.Others)
                     {
                         var values = new List<string>();
                         for (int i = 1; i <= colCount; i++)

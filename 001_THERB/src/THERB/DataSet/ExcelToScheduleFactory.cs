@@ -105,9 +105,9 @@ namespace THERB.DataSet
                     result.SavedFilePath = FilePath;
                 }
             }
-            catch (OpenXmlPackageException ex1)
+            catch (OpenXmlPackageException ex)
             {
-                throw new Exception($"{ex1.Message}({FilePath})");
+                throw new Exception($"{ex.Message}({FilePath})");
             }
 
             return result;

@@ -23,8 +23,8 @@ namespace THERB.FileWriter
         public string CreateBdat(Building building)
         {
             // Thermal analysis is in SI units, unify the Rhino model to meters(Meters)
-            var to = Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem;
-            UnitScale = Rhino.RhinoMath.UnitScale(to, Rhino.UnitSystem.Meters);
+            var modelUnitSystem = Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem;
+            UnitScale = Rhino.RhinoMath.UnitScale(modelUnitSystem, Rhino.UnitSystem.Meters);
 
             var bdat = new StringBuilder();
             StringBuilder header = GenerateHeaderString(building);
@@ -55,9 +55,9 @@ namespace THERB.FileWriter
                 bdat.Append(inWallStr);
             }
 
-            foreach (InteriorDoorSurface window in building.GetInDoors())
+            foreach (InteriorDoorSurface door in building.GetInDoors())
             {
-                string inDoorStr = GenerateInDoorString(window);
+                string inDoorStr = GenerateInDoorString(door);
                 bdat.Append(inDoorStr);
             }
 
@@ -75,8 +75,8 @@ namespace THERB.FileWriter
 
             foreach (BuildingSurface surf in building.GetGrounds())
             {
-                string grondStr = GenerateGroundString(surf);
-                bdat.Append(grondStr);
+                string groundStr = GenerateGroundString(surf);
+                bdat.Append(groundStr);
             }
 
             return bdat.ToString();
@@ -204,9 +204,9 @@ namespace THERB.FileWriter
             inWallStr += "   in-door   No. ";
             if (surf.HasInteriorDoor)
             {
-                foreach (var win in surf.InteriorDoors)
+                foreach (var door in surf.InteriorDoors)
                 {
-                    inWallStr += $"{win.No.ToString().PadLeft(4)}";
+                    inWallStr += $"{door.No.ToString().PadLeft(4)}";
                 }
             }
 

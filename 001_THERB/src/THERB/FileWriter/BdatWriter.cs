@@ -28,8 +28,8 @@ namespace THERB.FileWriter
         {
             Building building = (Building)data;
 
-            UnitSystem ruXM = RhinoDoc.ActiveDoc.ModelUnitSystem;
-            UnitScale = RhinoMath.UnitScale(ruXM, UnitSystem.Meters);
+            UnitSystem modelUnitSystem = RhinoDoc.ActiveDoc.ModelUnitSystem;
+            UnitScale = RhinoMath.UnitScale(modelUnitSystem, UnitSystem.Meters);
 
             StringBuilder geoStrBuilder = new StringBuilder();
 
@@ -276,7 +276,7 @@ namespace THERB.FileWriter
                     }
 
 
-                    surfStr.AppendLine(THERB.FileWriter.BdatWriter.FormatDataWithComment(structureStr, "structure No."));
+                    surfStr.AppendLine(FormatDataWithComment(structureStr, "structure No."));
 
                     // inst structures
                     int defaultInstCount = 15; //default integer => 15(COM), 10(ISOPLETH3)

@@ -52,7 +52,7 @@ namespace THERB.FileWriter
                     if (wall.ConstructionType == null) throw new Exception("ConstructionType is null.");
 
                     roomDataBuilder.Append($"{((int)wall.ConstructionType.ElementNumber).ToString().PadLeft(5)}");
-                    roomDataBuilder.Append($"{((int)wall.No).ToString().PadLeft(5)}");
+                    roomDataBuilder.Append($"{wall.No.ToString().PadLeft(5)}");
                     roomDataBuilder.Append($"{isIndoor.ToString().PadLeft(5)}");
 
                     int adjRoomNo = 0;
@@ -87,7 +87,7 @@ namespace THERB.FileWriter
                             if (window.WindowType == null) throw new Exception("WindowType is null.");
 
                             roomDataBuilder.Append($"{((int)window.WindowType.ElementNumber).ToString().PadLeft(5)}");
-                            roomDataBuilder.Append($"{((int)window.No).ToString().PadLeft(5)}");
+                            roomDataBuilder.Append($"{window.No.ToString().PadLeft(5)}");
                             roomDataBuilder.Append($"{isIndoor.ToString().PadLeft(5)}");
                             roomDataBuilder.AppendLine(GenerateAdjacencyCondition(window, adjRoomNo));
                         }
@@ -101,7 +101,7 @@ namespace THERB.FileWriter
                             if (door.ConstructionType == null) throw new Exception("WindowType is null.");
 
                             roomDataBuilder.Append($"{((int)door.ConstructionType.ElementNumber).ToString().PadLeft(5)}");
-                            roomDataBuilder.Append($"{((int)door.No).ToString().PadLeft(5)}");
+                            roomDataBuilder.Append($"{door.No.ToString().PadLeft(5)}");
                             roomDataBuilder.Append($"{isIndoor.ToString().PadLeft(5)}");
                             roomDataBuilder.AppendLine(GenerateAdjacencyCondition(door, adjRoomNo));
                         }

@@ -18,7 +18,7 @@ namespace THERB.FileWriter
         public string WriteToFile(object data, string filePath)
         {
 
-            if(data is not Building revitBuilding)
+            if(data is not Building building)
             {
                 throw new ArgumentException("Input data is not of type Building");
             }
@@ -26,7 +26,7 @@ namespace THERB.FileWriter
             var sb = new StringBuilder();
             int counter = 1;
 
-            foreach (var room in revitBuilding.Rooms)
+            foreach (var room in building.Rooms)
             {
 
                 if (room == null) continue; // Skip null rooms

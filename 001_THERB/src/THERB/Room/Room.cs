@@ -250,7 +250,7 @@ namespace THERB.Room
             int roofNum = 0;
             int groundNum = 0;
             int WindowNum = 0;
-            int windoorNum = 0;
+            int doorNum = 0;
 
             foreach (var surf in this.GetAllWallsAsList())
             {
@@ -283,9 +283,9 @@ namespace THERB.Room
                             {
                                 w.LocalName = $"(Window {++WindowNum})";
                             }
-                            foreach (var don in bs.InteriorDoors)
+                            foreach (var door in bs.InteriorDoors)
                             {
-                                don.LocalName = $"(Door {++windoorNum})";
+                                door.LocalName = $"(Door {++doorNum})";
                             }
                         }
                     }

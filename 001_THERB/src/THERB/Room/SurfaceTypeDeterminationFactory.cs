@@ -27,10 +27,10 @@ namespace THERB.Room
 
             // check if the surface is the ground
             double LinearModelTolerace = 0.0001;                                // Default model tolerance in meters
-            double ruXM = RhinoMath.UnitScale(UnitSystem.Meters,
+            double unitScale = RhinoMath.UnitScale(UnitSystem.Meters,
                 RhinoDoc.ActiveDoc.ModelUnitSystem);                            // Scale factor between model units and meters
 
-            double tolerance = LinearModelTolerace * ruXM;
+            double tolerance = LinearModelTolerace * unitScale;
             if (surf.BrepFace.ToBrep().Vertices.All(v => v.Location.Z <= tolerance))
             {
                 return SurfaceType.Ground;

@@ -214,7 +214,7 @@ namespace THERB.Schedule
 
         public object Clone()
         {
-            Room.Room supplyRoomClone = this.SupplyRoom;
+            Room.Room supplyRoom = this.SupplyRoom;
 
             VentilationSchedule scheduleClone = null;
             if (this.Schedule != null)
@@ -222,7 +222,7 @@ namespace THERB.Schedule
                 scheduleClone = (VentilationSchedule)this.Schedule.Clone();
             }
 
-            var clone = new VentilationType(supplyRoomClone, scheduleClone) { Unit = Unit };
+            var clone = new VentilationType(supplyRoom, scheduleClone) { Unit = Unit };
 
             return clone;
         }

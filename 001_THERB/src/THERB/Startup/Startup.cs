@@ -236,9 +236,9 @@ namespace THERB.Startup
             get => _initTemp;
             set
             {
-                if (value < -273.15)
+                if (value < PhysicalConstants.AbsoluteZeroCelsius)
                 {
-                    throw new ArgumentOutOfRangeException(nameof(InitialTemperature), $"The initial temperature must be greater than absolute zero, {-273.15} C.");
+                    throw new ArgumentOutOfRangeException(nameof(InitialTemperature), $"The initial temperature must be greater than absolute zero, {PhysicalConstants.AbsoluteZeroCelsius} C.");
                 }
                 _initTemp = value;
             }

@@ -8,16 +8,16 @@ namespace THERB.Utils
 
             foreach (var item in list)
             {
-                bool addFlag = false;
+                bool isDuplicate = false;
                 foreach (var newItem in result)
                 {
                     if (item.Equals(newItem))
                     {
-                        addFlag = true;
+                        isDuplicate = true;
                         break;
                     }
                 }
-                if (addFlag)
+                if (isDuplicate)
                 {
                     continue;
                 }

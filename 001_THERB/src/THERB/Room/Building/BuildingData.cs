@@ -323,10 +323,10 @@ namespace THERB.Room
                                 window.Name = $"Window {window.No}";
                             }
 
-                            foreach (var doInt in bSurface.InteriorDoors)
+                            foreach (var door in bSurface.InteriorDoors)
                             {
-                                doInt.No = ++intDoorNo;
-                                doInt.Name = $"Door {doInt.No}";
+                                door.No = ++intDoorNo;
+                                door.Name = $"Door {door.No}";
                             }
                         }
                     }
