@@ -73,10 +73,10 @@ namespace THERB_UI.Construction
             var layers = new List<Layer>();
             foreach (var ghLayer in ghLayers)
             {
-                var material = ghLayer?.Value as Layer;
-                if (material != null)
+                var layer = ghLayer?.Value as Layer;
+                if (layer != null)
                 {
-                    layers.Add(material);
+                    layers.Add(layer);
                 }
                 else
                 {

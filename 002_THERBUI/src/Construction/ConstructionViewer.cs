@@ -121,20 +121,20 @@ namespace THERB_UI.Construction
                 // Constructing elements
                 var constructionType = previewer.Value;
                 var penBlack = new Pen(Color.Black, 0f); penBlack.LineJoin = LineJoin.Miter;
-                var brushError = new SolidBrush(Color.LightGray);
+                var fillBrush = new SolidBrush(Color.LightGray);
 
                 // Just a work around for the limitation of the drawing area.
                 if (constructionType.Thickness() > ACTUAL_WIDTH)
                 {
                     penBlack = new Pen(Color.Red, 2.0f);
-                    brushError = new SolidBrush(Color.LightPink);
-                    graphics.FillRectangle(brushError, innerMargin);
+                    fillBrush = new SolidBrush(Color.LightPink);
+                    graphics.FillRectangle(fillBrush, innerMargin);
                     graphics.DrawRectangle(penBlack, innerMargin);
                     graphics.DrawLine(penBlack, innerMargin.X, innerMargin.Y, innerMargin.X + innerMargin.Width, innerMargin.Y + innerMargin.Height);
                     graphics.DrawLine(penBlack, innerMargin.X, innerMargin.Y + innerMargin.Height, innerMargin.X + innerMargin.Width, innerMargin.Y);
 
                     penBlack.Dispose();
-                    brushError.Dispose();
+                    fillBrush.Dispose();
 
                     var point = new Point(innerMargin.X + innerMargin.Width / 2, innerMargin.Y + innerMargin.Height / 2);
                     GH_GraphicsUtil.RenderCenteredText(graphics, "Thickness exceeds the \ndrawing range of 1.0m.", GH_FontServer.ConsoleAdjusted, Color.Red, point);
@@ -146,30 +146,29 @@ namespace THERB_UI.Construction
                     var startFrameX = ACTUAL_WIDTH - constructionType.Thickness() - shiftX;
 
                     // Data
-                    var currentX = startFrameX;
-                    double accumulatedX = currentX;
+                    double accumulatedX = startFrameX;
                     SCALE = innerWidth / ACTUAL_WIDTH;
 
-                    var layerFlames = new List<double>();
-                    layerFlames.Add(startFrameX);
+                    var layerFrames = new List<double>();
+                    layerFrames.Add(startFrameX);
                     foreach (var layer in constructionType.Layers)
                     {
                         accumulatedX += layer.Thickness;
-                        layerFlames.Add(accumulatedX);
+                        layerFrames.Add(accumulatedX);
                     }
-                    var layerFlamesScaled = new List<int>();
-                    foreach (var layerFlame in layerFlames)
+                    var layerFramesScaled = new List<int>();
+                    foreach (var layerFrame in layerFrames)
                     {
-                        layerFlamesScaled.Add((int)(layerFlame * SCALE));
+                        layerFramesScaled.Add((int)(layerFrame * SCALE));
                     }
 
                     // Draw rectangles
                     var scaledHeight = (int)(ACTUAL_HEIGHT * SCALE);
                     var rectangles = new List<Rectangle>();
-                    for (int i = 0; i < layerFlamesScaled.Count - 1; i++)
+                    for (int i = 0; i < layerFramesScaled.Count - 1; i++)
                     {
-                        var scaledLayerWidth = layerFlamesScaled[i + 1] - layerFlamesScaled[i];
-                        var rectangle = new Rectangle(innerMargin.X + layerFlamesScaled[i], innerMargin.Y, scaledLayerWidth, scaledHeight);
+                        var scaledLayerWidth = layerFramesScaled[i + 1] - layerFramesScaled[i];
+                        var rectangle = new Rectangle(innerMargin.X + layerFramesScaled[i], innerMargin.Y, scaledLayerWidth, scaledHeight);
                         rectangles.Add(rectangle);
                     }
 
@@ -181,41 +180,41 @@ namespace THERB_UI.Construction
                             case Classification.Opaque:
                                 if (layerMaterial.Conductivity < 0.1)
                                 {
-                                    brushError = new SolidBrush(Color.Gray);
+                                    fillBrush = new SolidBrush(Color.Gray);
                                 }
                                 else
                                 {
-                                    brushError = new SolidBrush(Color.LightGray);
+                                    fillBrush = new SolidBrush(Color.LightGray);
                                 }
                                 break;
                             case Classification.Sheet:
                             case Classification.LowE:
                             case Classification.WindowShade:
                             case Classification.VenetianBlind:
-                                brushError = new SolidBrush(Color.LightBlue);
+                                fillBrush = new SolidBrush(Color.LightBlue);
                                 break;
                             case Classification.Transparency:
                             case Classification.Others:
-                                brushError = new SolidBrush(Color.Aqua);
+                                fillBrush = new SolidBrush(Color.Aqua);
                                 break;
                             case Classification.CavityRegardedAsWall:
                             case Classification.AirCavity:
                             case Classification.VentilatedCavity:
                             case Classification.GlassSealedCavity:
-                                brushError = new SolidBrush(Color.LightGreen);
+                                fillBrush = new SolidBrush(Color.LightGreen);
                                 break;
                             default:
                                 throw new ArgumentException($"Unknown material classification: {layerMaterial.Classification}");
                         }
 
-                        graphics.FillRectangle(brushError, rectangles[i]);
+                        graphics.FillRectangle(fillBrush, rectangles[i]);
                     }
 
-                    foreach (var layerFlameScaled in layerFlamesScaled)
+                    foreach (var layerFrameScaled in layerFramesScaled)
                     {
                         graphics.DrawLine(penBlack, 
-                            innerMargin.X + layerFlameScaled, innerMargin.Y, 
-                            innerMargin.X + layerFlameScaled, innerMargin.Y + scaledHeight);
+                            innerMargin.X + layerFrameScaled, innerMargin.Y, 
+                            innerMargin.X + layerFrameScaled, innerMargin.Y + scaledHeight);
                     }
 
                     var pointInside = new Point(innerMargin.X + innerMargin.Width / 9, innerMargin.Y + innerMargin.Height / 2);
@@ -226,7 +225,7 @@ namespace THERB_UI.Construction
 
 
                     penBlack.Dispose();
-                    brushError.Dispose();
+                    fillBrush.Dispose();
                 }
             }
 

@@ -82,9 +82,9 @@ namespace THERB_UI.Construction
                 case Classification.CavityRegardedAsWall:              // 3
                     CavityOption = false;
                     break;
-                case Classification.AirCavity:                         // 2
-                case Classification.VentilatedCavity:                  // 4
-                case Classification.GlassSealedCavity:                 // 5
+                case Classification.AirCavity:                         // 4
+                case Classification.VentilatedCavity:                  // 5
+                case Classification.GlassSealedCavity:                 // 6
                 case Classification.Transparency:                      // 2
                 case Classification.LowE:                              // 8
                     CavityOption = true;

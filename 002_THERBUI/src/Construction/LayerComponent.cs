@@ -49,13 +49,13 @@ namespace THERB_UI.Construction
                     switch(material.Classification)
                     {
                         case Classification.Opaque:                            // 1
-                        case Classification.AirCavity:                         // 2
+                        case Classification.AirCavity:                         // 4
                         case Classification.CavityRegardedAsWall:              // 3
                         case Classification.Transparency:                      // 2
                             division = 1;
                             break;
-                        case Classification.VentilatedCavity:                  // 4
-                        case Classification.GlassSealedCavity:                 // 5
+                        case Classification.VentilatedCavity:                  // 5
+                        case Classification.GlassSealedCavity:                 // 6
                             division = 2;
                             break;
                         case Classification.Sheet:                             // 7

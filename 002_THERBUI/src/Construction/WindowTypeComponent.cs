@@ -40,8 +40,6 @@ namespace THERB_UI.Construction
             string? name = null;
             if (!DA.GetData(i++, ref name)) { return; }
 
-            int nLayerDivisions = 6;
-
             // #1: Double: inside solar absorptance
             double inSol = 0.0;
             if (!DA.GetData(i++, ref inSol)) { return; }
@@ -89,7 +87,7 @@ namespace THERB_UI.Construction
             }
             double cavityHeight = 0.0;
             if (!DA.GetData(i++, ref cavityHeight)) { return; }
-            WindowType windowType = new WindowType(name, (ElementNumber)nLayerDivisions, inSol, inLC, solarTransmittance, outLC, inMT, outMT, layers, cavityHeight);
+            WindowType windowType = new WindowType(name, ElementNumber.Glazing, inSol, inLC, solarTransmittance, outLC, inMT, outMT, layers, cavityHeight);
             windowType.Guid = InstanceGuid;
             DA.SetData(0, windowType);
         }

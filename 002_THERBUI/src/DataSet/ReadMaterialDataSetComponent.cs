@@ -104,7 +104,7 @@ namespace THERB_UI.DataSet
             IGH_Param param = paramLanguage.Sources[0];
 
             string regionLanguage = Globalization.GetISOLanguageName();
-            string languateISOCode = Globalization.GetISOLanguageCode();
+            string languageISOCode = Globalization.GetISOLanguageCode();
             if (param is GH_ValueList)
             {
                 // Default
@@ -116,14 +116,14 @@ namespace THERB_UI.DataSet
                 // The current UI Language
                 if (!uiValues.ContainsKey(regionLanguage))
                 {
-                    uiValues.Add(regionLanguage, "\"" + languateISOCode + "\"");
+                    uiValues.Add(regionLanguage, "\"" + languageISOCode + "\"");
                 }
 
                 GHDocHelper.InitializeValueList(paramLanguage, "Language", uiValues, uiValues.Count - 1);
             }
             else if (param is GH_Panel)
             {
-                GHDocHelper.InitializePanel(paramLanguage, "Langugage", languateISOCode);
+                GHDocHelper.InitializePanel(paramLanguage, "Langugage", languageISOCode);
             }
         }
 

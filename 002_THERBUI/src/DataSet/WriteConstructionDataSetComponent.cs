@@ -97,7 +97,7 @@ namespace THERB_UI.DataSet
             File.WriteAllText(fileName, jsonString);
         }
 
-        private static void SerializeConstructionTable02(ConstructionDataSet constructionTable, string fileName)
+        private static void SerializeConstructionTableWithStringEnums(ConstructionDataSet constructionTable, string fileName)
         {
             JsonSerializerOptions options = new JsonSerializerOptions
             {

@@ -61,8 +61,8 @@ namespace THERB_UI.Utils
                 return;
             }
 
-            List<int> construction = new List<int>();
-            if (!DA.GetDataList(1, construction))
+            List<int> selectedSurfaceTypes = new List<int>();
+            if (!DA.GetDataList(1, selectedSurfaceTypes))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Element numbers are null or invalid.");
                 return;
@@ -93,9 +93,9 @@ namespace THERB_UI.Utils
             // Iterate through the room dictionary and classify surfaces
             foreach (var room in building.Rooms)
             {
-                foreach (var surfaceList in room.WallDictionary.Keys)
+                foreach (var orientation in room.WallDictionary.Keys)
                 {
-                    foreach (var surface in room.WallDictionary[surfaceList])
+                    foreach (var surface in room.WallDictionary[orientation])
                     {
                         // Add to the corresponding SurfaceType
                         elementDictionary[surface.SurfaceType].Add(surface.BrepFace);
@@ -119,9 +119,9 @@ namespace THERB_UI.Utils
                                 {
                                     if (bs2.HasInteriorDoor)
                                     {
-                                        foreach (var window in bs2.InteriorDoors)
+                                        foreach (var door in bs2.InteriorDoors)
                                         {
-                                            elementDictionary[window.SurfaceType].Add(window.BrepFace);
+                                            elementDictionary[door.SurfaceType].Add(door.BrepFace);
                                         }
                                     }
                                 }
@@ -150,7 +150,7 @@ namespace THERB_UI.Utils
                 var faces = kvp.Value;
                 var color = surfaceColors[surfaceType];
 
-                if (construction.Contains((int)surfaceType))
+                if (selectedSurfaceTypes.Contains((int)surfaceType))
                 {
                     var meshes = CreateColoredMeshes(faces, color);
                     meshOutput.AddRange(meshes);

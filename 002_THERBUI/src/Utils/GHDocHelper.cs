@@ -20,12 +20,12 @@ namespace THERB_UI.Utils
 
             component.Attributes.PerformLayout();
             int pivx = (int)input.Attributes.Pivot.X - xoffset;
-            int pixy = (int)input.Attributes.Pivot.Y - yoffset;
+            int pivy = (int)input.Attributes.Pivot.Y - yoffset;
 
             var panel = new GH_Panel();
             panel.CreateAttributes();
-            panel.Attributes.Pivot = new PointF(pivx, pixy);
-            panel.Attributes.Bounds = new RectangleF(pivx, pixy, 180, 10);
+            panel.Attributes.Pivot = new PointF(pivx, pivy);
+            panel.Attributes.Bounds = new RectangleF(pivx, pivy, 180, 10);
             panel.Attributes.ExpireLayout();
             panel.UserText = text;
 

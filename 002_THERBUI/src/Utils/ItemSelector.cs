@@ -282,14 +282,14 @@ namespace THERB_UI.Utils
                 {
                     text = $"{material.Name}\n{material.Classification}:{(int)material.Classification}";
                 }
-                else if (owner.SelectedItem.Value is ConstructionBase constrction)
+                else if (owner.SelectedItem.Value is ConstructionBase construction)
                 {
-                    string cName = constrction.Name ?? "";
+                    string cName = construction.Name ?? "";
                     if (cName.Length > 30)
                     {
                         cName = cName.Substring(0, 30) + "...";
                     }
-                    text = $"{cName}\nNo.{constrction.No}, Element No.{constrction.ElementNumber.ToString()}({(int)constrction.ElementNumber})";
+                    text = $"{cName}\nNo.{construction.No}, Element No.{construction.ElementNumber.ToString()}({(int)construction.ElementNumber})";
                 }
                 else if (owner.SelectedItem.Value is ScheduleType schedule)
                 {
