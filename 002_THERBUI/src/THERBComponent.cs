@@ -304,7 +304,7 @@ namespace THERB_UI
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Time step must be greater than 0.");
                 return;
             }
-            if (3600 % time_step != 0)
+            if (THERB.Utils.Constants.Time.SecondsPerHour % time_step != 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Time step must be a multiple of 60 and divide 3600.");
                 return;

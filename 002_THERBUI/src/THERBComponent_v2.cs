@@ -178,19 +178,19 @@ namespace THERB_UI
       }
       startupData.DataFiles.WallFile = walldatafile;
 
-      string build = "";
-      if (!DA.GetData(itemindex++, ref build))
+      string buildingdatafile = "";
+      if (!DA.GetData(itemindex++, ref buildingdatafile))
       {
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Building data file has been specified.");
         return;
       }
-      build = AdjustFilePath(this, build, ".dat");
-      if (!File.Exists(build))
+      buildingdatafile = AdjustFilePath(this, buildingdatafile, ".dat");
+      if (!File.Exists(buildingdatafile))
       {
-        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Building Data file '{Path.GetFileName(build)}' does not exist.");
+        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Building Data file '{Path.GetFileName(buildingdatafile)}' does not exist.");
         return;
       }
-      startupData.DataFiles.BuildingFile = build;
+      startupData.DataFiles.BuildingFile = buildingdatafile;
 
       string rmfile = "";
       if (!DA.GetData(itemindex++, ref rmfile))
@@ -401,7 +401,7 @@ namespace THERB_UI
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Time step must be greater than 0.");
         return;
       }
-      if (3600 % timeinterval != 0)
+      if (THERB.Utils.Constants.Time.SecondsPerHour % timeinterval != 0)
       {
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Time step must be a multiple of 60 and divide 3600.");
         return;
@@ -414,9 +414,9 @@ namespace THERB_UI
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Initial Temperature has been specified.");
         return;
       }
-      if (inittemperature <= -273.15)
+      if (inittemperature <= THERB.PhysicalConstants.AbsoluteZeroCelsius)
       {
-        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Initial Temperature must be greater than {-273.15} C");
+        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Initial Temperature must be greater than {THERB.PhysicalConstants.AbsoluteZeroCelsius} C");
         return;
       }
       startupData.InitialTemperature = inittemperature;
@@ -478,8 +478,7 @@ namespace THERB_UI
         return;
       }
 
-      StartFileWriter fileWriter = new StartFileWriter();
-      string result = fileWriter.WriteToFile(startupData, startupFile);
+      string result = new StartFileWriter().WriteToFile(startupData, startupFile);
       DA.SetData(0, result);
 
       // Start process if Run is true and we have an executable path

@@ -128,8 +128,7 @@ namespace THERB_UI
             string exefile = "";
             if (DA.GetData(iGD++, ref exepath))
             {
-                var filename = ".exe";
-                exefile = FileUtil.AdjustFilePath(this, exepath, filename);
+                exefile = FileUtil.AdjustFilePath(this, exepath, ".exe");
                 if (!File.Exists(exefile))
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The specified executable file '{Path.GetFileName(exepath)}' does not exist.");
@@ -145,8 +144,7 @@ namespace THERB_UI
             }
 
             // --- Adjust the startup file path ---
-            var startupFilename = ".dat";
-            startupFile = FileUtil.AdjustFilePath(this, startupFile, startupFilename);
+            startupFile = FileUtil.AdjustFilePath(this, startupFile, ".dat");
 
             // --- Get output file ---
             string? outputFile = "";
@@ -156,8 +154,7 @@ namespace THERB_UI
                 return;
             }
 
-            var csvFilename = ".csv";
-            outputFile = FileUtil.AdjustFilePath(this, outputFile, csvFilename);
+            outputFile = FileUtil.AdjustFilePath(this, outputFile, ".csv");
             startupData.OutputFileName = outputFile;
 
             // --- Get weather data file ----
@@ -169,8 +166,8 @@ namespace THERB_UI
                 return;
             }
 
-            var datFilename = ".dat";
-            weatherDataFile = FileUtil.AdjustFilePath(this, weatherDataFile, datFilename);
+            var datExtension = ".dat";
+            weatherDataFile = FileUtil.AdjustFilePath(this, weatherDataFile, datExtension);
             if (!File.Exists(weatherDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The specified weather data file '{Path.GetFileName(weatherDataFile)}' does not exist.");
@@ -189,7 +186,7 @@ namespace THERB_UI
                 return;
             }
 
-            wallDataFile = FileUtil.AdjustFilePath(this, wallDataFile, datFilename);
+            wallDataFile = FileUtil.AdjustFilePath(this, wallDataFile, datExtension);
             if (!File.Exists(wallDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The specified wall data file '{Path.GetFileName(wallDataFile)}' does not exist.");
@@ -207,7 +204,7 @@ namespace THERB_UI
                 return;
             }
 
-            buildingDataFile = FileUtil.AdjustFilePath(this, buildingDataFile, datFilename);
+            buildingDataFile = FileUtil.AdjustFilePath(this, buildingDataFile, datExtension);
             if (!File.Exists(buildingDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Building Data file '{Path.GetFileName(buildingDataFile)}' does not exist.");
@@ -225,7 +222,7 @@ namespace THERB_UI
                 return;
             }
 
-            roomDataFile = FileUtil.AdjustFilePath(this, roomDataFile, datFilename);
+            roomDataFile = FileUtil.AdjustFilePath(this, roomDataFile, datExtension);
             if (!File.Exists(roomDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Room Data file '{Path.GetFileName(roomDataFile)}' does not exist.");
@@ -243,7 +240,7 @@ namespace THERB_UI
                 return;
             }
 
-            scheduleDataFile = FileUtil.AdjustFilePath(this, scheduleDataFile, datFilename);
+            scheduleDataFile = FileUtil.AdjustFilePath(this, scheduleDataFile, datExtension);
             if (!File.Exists(scheduleDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Schedule data file '{Path.GetFileName(scheduleDataFile)}' does not exist.");
@@ -261,7 +258,7 @@ namespace THERB_UI
                 return;
             }
 
-            ventilationDataFile = FileUtil.AdjustFilePath(this, ventilationDataFile, datFilename);
+            ventilationDataFile = FileUtil.AdjustFilePath(this, ventilationDataFile, datExtension);
             if (!File.Exists(ventilationDataFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Ventilation data file '{Path.GetFileName(ventilationDataFile)}' does not exist.");
@@ -279,7 +276,7 @@ namespace THERB_UI
                 return;
             }
 
-            outputSettingsFile = FileUtil.AdjustFilePath(this, outputSettingsFile, datFilename);
+            outputSettingsFile = FileUtil.AdjustFilePath(this, outputSettingsFile, datExtension);
             if (!File.Exists(outputSettingsFile))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Output Settings file '{Path.GetFileName(outputSettingsFile)}' does not exist.");
@@ -291,7 +288,7 @@ namespace THERB_UI
             // ---------------------------------------------------------------------------------------------
             // --- Add in the calculation period ---
 
-            var year = new int();
+            var year = 0;
             if (!DA.GetData(iGD++, ref year))
             {
 
@@ -467,7 +464,7 @@ namespace THERB_UI
                 return;
             }
 
-            if (3600 % timeStep != 0)
+            if (THERB.Utils.Constants.Time.SecondsPerHour % timeStep != 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Time step must be a multiple of 60 and divide 3600.");
                 return;
@@ -483,9 +480,9 @@ namespace THERB_UI
                 return;
             }
 
-            if (initialTemperature <= -273.15)
+            if (initialTemperature <= PhysicalConstants.AbsoluteZeroCelsius)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Initial Temperature must be greater than {-273.15} C");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Initial Temperature must be greater than {PhysicalConstants.AbsoluteZeroCelsius} C");
                 return;
             }
 
@@ -581,8 +578,7 @@ namespace THERB_UI
                 return;
             }
 
-            var startfileWriter = new StartFileWriter();
-            var result = startfileWriter.WriteToFile(startupData, startupFile);
+            var result = new StartFileWriter().WriteToFile(startupData, startupFile);
             DA.SetData(0, result);
 
             // --- Run THERB if requested  ---

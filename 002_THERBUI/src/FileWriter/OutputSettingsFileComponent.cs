@@ -54,7 +54,6 @@ namespace THERB_UI.FileWriter
                 return;
             }
 
-            new THERB.Room.Room();
             List<THERB.Room.Room> environments = new List<THERB.Room.Room>();
             DA.GetDataList(1, environments);
             List<THERB.Room.Room> comfort = new List<THERB.Room.Room>();

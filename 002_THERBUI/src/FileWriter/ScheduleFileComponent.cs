@@ -352,11 +352,11 @@ namespace THERB_UI.FileWriter
         /// </summary>
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            bool flag = base.Write(writer);
+            bool result = base.Write(writer);
             writer.SetInt32("nRoomScheduleInputs", nRoomScheduleInputs);
             writer.SetBoolean("isFirstCall", isFirstCall);
             previousParamLoaded = true;
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace THERB_UI.FileWriter
         /// </summary>
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            bool flag = base.Read(reader);
+            bool result = base.Read(reader);
             try
             {
                 if (reader.ItemExists("nRoomScheduleInputs"))
@@ -377,7 +377,7 @@ namespace THERB_UI.FileWriter
             }
             catch { }
             previousParamLoaded = true;
-            return flag;
+            return result;
         }
 
         /// <summary>

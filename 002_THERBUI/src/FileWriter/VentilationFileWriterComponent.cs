@@ -206,8 +206,7 @@ namespace THERB_UI.FileWriter
             {
                 return;
             }
-            VentilationFileWriter writer = new VentilationFileWriter();
-            string resultString = writer.WriteToFile(building, filePath);
+            string resultString = new VentilationFileWriter().WriteToFile(building, filePath);
             DA.SetData(0, resultString);
         }
 

@@ -86,7 +86,7 @@ namespace THERB_UI.Room
         // Write serialization 
         public override bool Write (GH_IO.Serialization.GH_IWriter writer)
         {
-            bool flag = base.Write(writer);
+            bool result = base.Write(writer);
 
             if (previousRoomBrep != null)
             {
@@ -112,7 +112,7 @@ namespace THERB_UI.Room
             writer.SetInt32("nInDoorInputs", nInDoorInputs);
             previousParamLoaded = true;
 
-            return flag;
+            return result;
 
         }
 
@@ -143,7 +143,7 @@ namespace THERB_UI.Room
         // Read serialization
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            bool flag = base.Read(reader);
+            bool result = base.Read(reader);
 
             try
             {
@@ -202,7 +202,7 @@ namespace THERB_UI.Room
             { }
 
             previousParamLoaded = true;
-            return flag;
+            return result;
         }
 
         private static List<Brep> ReadBrepList(
