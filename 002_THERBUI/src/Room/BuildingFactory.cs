@@ -57,11 +57,11 @@ namespace THERB_UI.Room
 
                         if (surf.HasInteriorDoor)
                         {
-                            foreach(InteriorDoorSurface interiorDoors in surf.InteriorDoors)
+                            foreach(InteriorDoorSurface interiorDoor in surf.InteriorDoors)
                             {
-                                if (interiorDoors.HAMCalc == null)
+                                if (interiorDoor.HAMCalc == null)
                                 {
-                                    interiorDoors.HAMCalc = surf.HAMCalc;
+                                    interiorDoor.HAMCalc = surf.HAMCalc;
                                 }
 
                             }
@@ -113,15 +113,14 @@ namespace THERB_UI.Room
                         SetSurfaceExCondition(surf, newConstructionType);
                         if (surf is BuildingSurface)
                         {
-                            BuildingSurface upperSurf = (BuildingSurface)surf;
-                            foreach (WindowSurface win in upperSurf.Windows)
+                            foreach (WindowSurface win in surf.Windows)
                             {
                                 if (win.WindowType == null)
                                 {
                                     win.WindowType = constructionSet.Window;
                                 }
                             }
-                            foreach (InteriorDoorSurface doorSurf in upperSurf.InteriorDoors)
+                            foreach (InteriorDoorSurface doorSurf in surf.InteriorDoors)
                             {
                                 if (doorSurf.ConstructionType == null)
                                 {
@@ -209,10 +208,10 @@ namespace THERB_UI.Room
                                             //建物を表現するインスタンスから、部屋のインスタンスを参照、名前を取得を取得--------------------------
                                             string roomNameA = roomA.Name;//部屋の名前を取得
                                             string roomNameB = roomB.Name;
-                                            string constCase = surfA.ConstructionType?.Name ?? "NULL";
-                                            string constCase1 = surfB.ConstructionType?.Name ?? "NULL";
-                                            string messageStringCase = $"Room No.{roomA.No} {roomNameA}, surface:{surfA.LocalName}, Construction Type: {constCase}\n";
-                                            messageStringCase += $"Room No.{roomB.No} {roomNameB}, surface:{surfB.LocalName}, Construction Type: {constCase1}";
+                                            string constructionNameA = surfA.ConstructionType?.Name ?? "NULL";
+                                            string constructionNameB = surfB.ConstructionType?.Name ?? "NULL";
+                                            string messageStringCase = $"Room No.{roomA.No} {roomNameA}, surface:{surfA.LocalName}, Construction Type: {constructionNameA}\n";
+                                            messageStringCase += $"Room No.{roomB.No} {roomNameB}, surface:{surfB.LocalName}, Construction Type: {constructionNameB}";
                                             //-------------------------------------------------------------------------------
                                             //hamCalcが異なるRoomがとなりだったら 落す。
                                             bool? hamCalc;

@@ -119,7 +119,7 @@ namespace THERB_UI.Room
             {
                 // 各出力名が期待する名前と一致するかをチェック
                 var currentNames = Params.Output.Select(p => p.Name).ToList();
-                needsUpdate = currentNames.Zip(desiredNames, (a, b) => a != b).Any(eq => eq);
+                needsUpdate = currentNames.Zip(desiredNames, (a, b) => a != b).Any(differs => differs);
             }
 
             if (needsUpdate)

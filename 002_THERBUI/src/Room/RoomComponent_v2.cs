@@ -221,7 +221,7 @@ namespace THERB_UI.Room
             Room.HAMCalculation = hamCalc;
 
 
-            var surfacess= Room.WallDictionary.Values.SelectMany(surfaces => surfaces).Count();
+            var surfaceCount= Room.WallDictionary.Values.SelectMany(surfaces => surfaces).Count();
 
             List<THERB.Room.Room> rooms = new List<THERB.Room.Room>();
             rooms.Add(Room);
@@ -394,8 +394,7 @@ namespace THERB_UI.Room
 
                     if (wall.HasInteriorDoor)
                     {
-                        var interiorDoors = wall.InteriorDoors;
-                        foreach (var interiorDoor in interiorDoors)
+                        foreach (var interiorDoor in wall.InteriorDoors)
                         {
                             if (interiorDoor.HAMCalc == null)
                                 interiorDoor.HAMCalc = Room.HAMCalculation;
@@ -407,7 +406,7 @@ namespace THERB_UI.Room
             Room.SetLocalNames();
             // Build and set Info
             string strInfo = "Name : " + Room.Name + "\n";
-            strInfo += string.Format($"Room has {Room.GetAllWallsAsList().Count} surfaces.\n");
+            strInfo += $"Room has {Room.GetAllWallsAsList().Count} surfaces.\n";
             foreach (var surface in Room.GetAllWallsAsList())
             {
                 strInfo += (surface.SurfaceType.ToString() + " (" + surface.Name + ")  : " + surface.Area.ToString("F2") + " m2\n");
@@ -450,12 +449,12 @@ namespace THERB_UI.Room
         public void VariableParameterMaintenance()
         {
             // Window and indoor gemetries need Room's input gemetry to retrieve all the constructions/modifiers
-            bool sufaceInputAvailable = Params.Input[1].Sources.Count > 0;
+            bool surfaceInputAvailable = Params.Input[1].Sources.Count > 0;
             bool windowInputAvailable = Params.Input[2].Sources.Count > 0;
             bool inDoorInputAvailable = Params.Input[3].Sources.Count > 0;
 
             // RegisterInputParams for BuildingSurfaces
-            if (sufaceInputAvailable && this.Room != null)
+            if (surfaceInputAvailable && this.Room != null)
             {
                 if (!isRoomUpdateRequired)
                 {
@@ -469,7 +468,7 @@ namespace THERB_UI.Room
                 }
                 else
                 {
-                    RemoveBuildingSufaceInputs();
+                    RemoveBuildingSurfaceInputs();
                     var index = nBaseInputs;
                     foreach (BuildingSurface surface in this.Room.GetAllWallsAsList())
                     {
@@ -496,7 +495,7 @@ namespace THERB_UI.Room
             }
             else
             {
-                RemoveBuildingSufaceInputs();
+                RemoveBuildingSurfaceInputs();
             }
 
             // RegisterInputParams for WindowSurfaces
@@ -506,10 +505,10 @@ namespace THERB_UI.Room
                 if (!isWindowUpdateRequired)
                 {
                     var index = nBaseInputs + nBuildingSurfaceInputs;
-                    foreach (var wall in windows)
+                    foreach (var window in windows)
                     {
-                        Params.Input[index].Name = wall.LocalName;
-                        Params.Input[index].NickName = wall.LocalName;
+                        Params.Input[index].Name = window.LocalName;
+                        Params.Input[index].NickName = window.LocalName;
                         index += 1;
                     }
                 }
@@ -556,10 +555,10 @@ namespace THERB_UI.Room
                 if (!isInDoorUpdateRequired)
                 {
                     var index = nBaseInputs + nBuildingSurfaceInputs + nWindowInputs;
-                    foreach (var wall in interiorDoors)
+                    foreach (var interiorDoor in interiorDoors)
                     {
-                        Params.Input[index].Name = wall.LocalName;
-                        Params.Input[index].NickName = wall.LocalName;
+                        Params.Input[index].Name = interiorDoor.LocalName;
+                        Params.Input[index].NickName = interiorDoor.LocalName;
                         index += 1;
                     }
                 }
@@ -605,7 +604,7 @@ namespace THERB_UI.Room
         #endregion
 
         #region Remove Methods
-        private void RemoveBuildingSufaceInputs()
+        private void RemoveBuildingSurfaceInputs()
         {
             List<IGH_Param> paramsToRemove = new List<IGH_Param>();
 

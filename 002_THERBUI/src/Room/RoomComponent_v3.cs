@@ -174,8 +174,6 @@ namespace THERB_UI.Room
     }
             catch
             {
-                // Explicitly clear to ensure
-                // AreBrepsIdentical doesn't throw after missed breps
                 previousRoomBrep = null; // Explicitly clear to ensure AreBrepsIdentical doesn't throw after missed breps
                 previousWindowBreps = null;
                 previousInDoorBreps = null;
@@ -646,7 +644,7 @@ namespace THERB_UI.Room
             return false;
         }
 
-        if (surfaces.Any(indoor => GeometryCheckerFactory.IsSolid(indoor)))
+        if (surfaces.Any(brep => GeometryCheckerFactory.IsSolid(brep)))
         {
             AddRuntimeMessage(
                 GH_RuntimeMessageLevel.Error,
@@ -654,7 +652,7 @@ namespace THERB_UI.Room
             return false;
         }
 
-        if (!surfaces.All(indoor => GeometryCheckerFactory.IsSurface(indoor)))
+        if (!surfaces.All(brep => GeometryCheckerFactory.IsSurface(brep)))
         {
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
                 $"{subject} geometry must be defined as a surface.");
@@ -710,7 +708,7 @@ namespace THERB_UI.Room
                 if (isRoomUpdateRequired)
                 {
                     // Remove existing inputs beyond base
-                    RemoveBuildingSufaceInputs();
+                    RemoveBuildingSurfaceInputs();
 
                     int currentInputIndex = nBaseInputs;
 
@@ -744,7 +742,7 @@ namespace THERB_UI.Room
             }
             else
             {
-                RemoveBuildingSufaceInputs();
+                RemoveBuildingSurfaceInputs();
                 RemoveWindowInputs();
                 RemoveInDoorInputs();
             }
@@ -840,7 +838,7 @@ namespace THERB_UI.Room
         }
 
         // Helper method to remove all inputs starting from a specific index
-        private void RemoveBuildingSufaceInputs()
+        private void RemoveBuildingSurfaceInputs()
         {
             List<IGH_Param> paramsToRemove = new List<IGH_Param>();
             for (int i = nBaseInputs; i < nBaseInputs + nBuildingSurfaceInputs; i++)

@@ -110,10 +110,10 @@ namespace THERB_UI.Room
                 return;
             }
 
-            List<GeometryBase> shdingSurfaceGeos = new List<GeometryBase>();
-            DA.GetDataList(4, shdingSurfaceGeos);
+            List<GeometryBase> shadingSurfaceGeos = new List<GeometryBase>();
+            DA.GetDataList(4, shadingSurfaceGeos);
 
-            if (shdingSurfaceGeos.Any(geo => geo == null))
+            if (shadingSurfaceGeos.Any(geo => geo == null))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The contents of Shading geos are empty.");
                 return;
@@ -157,7 +157,7 @@ namespace THERB_UI.Room
             Building building = null;
             try
             {
-                building = BuildingFactory_v2.CreateBuilding(geos, rooms, windowSurfaceGeos, indoorSurfaceGeos, shdingSurfaceGeos);
+                building = BuildingFactory_v2.CreateBuilding(geos, rooms, windowSurfaceGeos, indoorSurfaceGeos, shadingSurfaceGeos);
                 building.ThermalCapacity = thermalCapacity;
                 building.HumidityCapacity = humidityCapacity;
                 building.HAMCalculation = hamCalculation;
@@ -200,17 +200,17 @@ namespace THERB_UI.Room
             {
                 foreach (var wall in room.GetAllWallsAsList())
                 {
-                    if (wall != null && wall is BuildingSurface bs)
+                    if (wall != null)
                     {
-                        if (bs.HasInteriorDoor)
+                        if (wall.HasInteriorDoor)
                         {
-                            switch (bs.SurfaceType)
+                            switch (wall.SurfaceType)
                             {
                                 case SurfaceType.FloorAndCeiling:
                                 case SurfaceType.Roof:
                                 case SurfaceType.Ground:
-                                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"There is a door on {bs.Name}{bs.LocalName} in Room {room.No}. This door is ignored as data.");
-                                    bs.InteriorDoors.Clear();
+                                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"There is a door on {wall.Name}{wall.LocalName} in Room {room.No}. This door is ignored as data.");
+                                    wall.InteriorDoors.Clear();
                                     break;
 
                                 case SurfaceType.InteriorWall:

@@ -90,7 +90,7 @@ public class RoomsInfoComponent : GH_Component
         bool _displayWallNames = false;
         bool _displayWindowNames = false;
         bool _displayDoorNames = false;
-        double _fontScale = 1;
+        double fontScale = 1;
 
         if (!_enabled)
         {
@@ -119,11 +119,11 @@ public class RoomsInfoComponent : GH_Component
             _displayDoorNames = false;
         }
 
-        if (!DA.GetData(6, ref _fontScale))
+        if (!DA.GetData(6, ref fontScale))
         {
-            _fontScale = 1;
+            fontScale = 1;
         }
-        this._fontScale = _fontScale;
+        this._fontScale = fontScale;
 
         var tolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 

@@ -123,12 +123,12 @@ namespace THERB_UI.Utils
                 _displayGeoInfo = false;
             }
 
-            double _fontScale = 1;
-            if (!DA.GetData<double>(7, ref _fontScale))
+            double fontScale = 1;
+            if (!DA.GetData<double>(7, ref fontScale))
             {
-                _fontScale = 1;
+                fontScale = 1;
             }
-            this._fontScale = _fontScale;
+            this._fontScale = fontScale;
 
             double tolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
@@ -181,15 +181,15 @@ namespace THERB_UI.Utils
         {
             if (room == null) { return; }
             Rhino.Geometry.BoundingBox bounding = room.Brep.GetBoundingBox(true);
-            Rhino.Geometry.Point3d textAcheor = bounding.Center;
+            Rhino.Geometry.Point3d textAnchor = bounding.Center;
             Rhino.Geometry.TextDot textDot;
             if (string.IsNullOrEmpty(room.Name))
             {
-                textDot = new TextDot($"Room {room.No}", textAcheor);
+                textDot = new TextDot($"Room {room.No}", textAnchor);
             }
             else
             {
-                textDot = new TextDot($"Room {room.No}\n{room.Name}", textAcheor);
+                textDot = new TextDot($"Room {room.No}\n{room.Name}", textAnchor);
             }
             textDot.FontHeight = 20;
             textDots.Add(textDot);
@@ -260,25 +260,24 @@ namespace THERB_UI.Utils
                         centroid.Z -= dis_offset;
 
                         var text = "\n\n\n";
-                        double angle = surf.Slope;
                         text +=
 $"Azimuth : {surf.Azimuth.ToString("0.00")} deg\n" +
-$"Slope : {angle.ToString("0.00")}({surf.Slope.ToString("0.00")}) deg\n" +
+$"Slope : {surf.Slope.ToString("0.00")}({surf.Slope.ToString("0.00")}) deg\n" +
 $"Area : {surf.Area.ToString("0.00")} m2\n";
                         var roomLabel = "";
-                        var offset = surf.Room1.GetSurfaceOrientation(surf);
-                        roomLabel = $"Room {surf.Room1.No}({offset.ToString()})";
+                        var orientation = surf.Room1.GetSurfaceOrientation(surf);
+                        roomLabel = $"Room {surf.Room1.No}({orientation.ToString()})";
                         if (surf.Room2 != null)
                         {
-                            var offset2 = surf.Room2.GetSurfaceOrientation(surf);
-                            roomLabel += $" ,Room {surf.Room2.No}({offset2.ToString()})";
+                            var orientation2 = surf.Room2.GetSurfaceOrientation(surf);
+                            roomLabel += $" ,Room {surf.Room2.No}({orientation2.ToString()})";
                         }
                         text += $"Orientation : {roomLabel}\n";
 
                         text +=
         $"Bldg Component : {surf.BuildingComponentType.ToString()}";
 
-                        text += $"\nHAM Calc : { (((OpaqueSurface)surf).HAMCalc.HasValue ? ((OpaqueSurface)surf).HAMCalc.ToString() : "NULL")}";
+                        text += $"\nHAM Calc : { (surf.HAMCalc.HasValue ? surf.HAMCalc.ToString() : "NULL")}";
 
                         text += $"\nSpecified Adjacent Room No : { (surf.AdjacentRoomNo.HasValue ? surf.AdjacentRoomNo.ToString() : "NULL")}";
 

@@ -103,7 +103,7 @@ public class RoomsInfoComponent_v3 : GH_Component
         bool _displayWallNames = false;
         bool _displayWindowNames = false;
         bool _displayDoorNames = false;
-        double _fontScale = 1;
+        double fontScale = 1;
         bool _displaySurfNo = false;
         bool _displayGeoInfo = false;
 
@@ -134,11 +134,11 @@ public class RoomsInfoComponent_v3 : GH_Component
             _displayDoorNames = false;
         }
 
-        if (!DA.GetData(8, ref _fontScale))
+        if (!DA.GetData(8, ref fontScale))
         {
-            _fontScale = 1;
+            fontScale = 1;
         }
-        this._fontScale = _fontScale;
+        this._fontScale = fontScale;
 
         if (!DA.GetData(6, ref _displaySurfNo))
         {
