@@ -292,51 +292,51 @@ namespace THERB_UI.Room
                 name = null;
             }
 
-            List<Brep> NakedRoomBreps = new List<Brep>();
+            List<Brep> roomBreps = new List<Brep>();
 
-            Brep NakedRoomGeo = null;
-            if (!DA.GetDataList<Brep>(1, NakedRoomBreps)) return;
+            Brep roomGeo = null;
+            if (!DA.GetDataList<Brep>(1, roomBreps)) return;
 
-            if (NakedRoomBreps == null)
+            if (roomBreps == null)
             {
                 return;
             }
 
-            if (NakedRoomBreps.Count() > 1)
+            if (roomBreps.Count() > 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input must be a single Brep, not a list.");
                 return;
             }
 
-            NakedRoomGeo = NakedRoomBreps[0];
+            roomGeo = roomBreps[0];
 
-            if (NakedRoomGeo == null)
+            if (roomGeo == null)
             {
                 Room = null;
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Room geometry is null.");
                 return;
             }
-            if (!NakedRoomGeo.IsSolid)
+            if (!roomGeo.IsSolid)
             {
                 Room = null;
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Room geometry must be a solid Brep.");
                 return;
             }
 
-            List<Brep> NakedWindowBreps = new List<Brep>();
-            if (!DA.GetDataList<Brep>(2, NakedWindowBreps)) NakedWindowBreps = null;
+            List<Brep> windowBreps = new List<Brep>();
+            if (!DA.GetDataList<Brep>(2, windowBreps)) windowBreps = null;
             else
             {
-                if (!TryValidateOpeningBreps(NakedWindowBreps, out var windowSurfaceBreps, "window")) return;
-                NakedWindowBreps = windowSurfaceBreps;
+                if (!TryValidateOpeningBreps(windowBreps, out var windowSurfaceBreps, "window")) return;
+                windowBreps = windowSurfaceBreps;
             }
             
-            List<Brep> NakedInDoorBreps = new List<Brep>();
-            if (!DA.GetDataList<Brep>(3, NakedInDoorBreps)) NakedInDoorBreps = null;
+            List<Brep> inDoorBreps = new List<Brep>();
+            if (!DA.GetDataList<Brep>(3, inDoorBreps)) inDoorBreps = null;
             else
             {
-                if (!TryValidateOpeningBreps(NakedInDoorBreps, out var inDoorSurfaceBreps, "interior door")) return;
-                NakedInDoorBreps = inDoorSurfaceBreps;
+                if (!TryValidateOpeningBreps(inDoorBreps, out var inDoorSurfaceBreps, "interior door")) return;
+                inDoorBreps = inDoorSurfaceBreps;
             }
 
             double? thermalCapacity = null;
@@ -375,40 +375,40 @@ namespace THERB_UI.Room
 
             var tol = RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 1e-6;
 
-            if (!AreBrepsEffectivelyIdentical(previousRoomBrep, NakedRoomGeo, tol))
+            if (!AreBrepsEffectivelyIdentical(previousRoomBrep, roomGeo, tol))
             {
                 isRoomUpdateRequired = true;
-                previousRoomBrep = NakedRoomGeo?.DuplicateBrep();
+                previousRoomBrep = roomGeo?.DuplicateBrep();
             }
             else
             {
                 isRoomUpdateRequired = false;
             }
 
-            if ( !AreBrepsIdentical(previousWindowBreps, NakedWindowBreps, tol))
+            if ( !AreBrepsIdentical(previousWindowBreps, windowBreps, tol))
             {
                 isWindowUpdateRequired = true;
-                previousWindowBreps = NakedWindowBreps?.Select(b => b?.DuplicateBrep()).ToList();
+                previousWindowBreps = windowBreps?.Select(b => b?.DuplicateBrep()).ToList();
             }
             else if (isRoomUpdateRequired)
             {
                 isWindowUpdateRequired = true;
-                previousWindowBreps = NakedWindowBreps?.Select(b => b?.DuplicateBrep()).ToList();
+                previousWindowBreps = windowBreps?.Select(b => b?.DuplicateBrep()).ToList();
             }
             else
             {
                 isWindowUpdateRequired = false;
             }
 
-            if (!AreBrepsIdentical(previousInDoorBreps, NakedInDoorBreps, tol))
+            if (!AreBrepsIdentical(previousInDoorBreps, inDoorBreps, tol))
             {
                 isInDoorUpdateRequired = true;
-                previousInDoorBreps = NakedInDoorBreps?.Select(b => b?.DuplicateBrep()).ToList();
+                previousInDoorBreps = inDoorBreps?.Select(b => b?.DuplicateBrep()).ToList();
             }
             else if (isRoomUpdateRequired)
             {
                 isInDoorUpdateRequired = true;
-                previousInDoorBreps = NakedInDoorBreps?.Select(b => b?.DuplicateBrep()).ToList();
+                previousInDoorBreps = inDoorBreps?.Select(b => b?.DuplicateBrep()).ToList();
             }
             else
             {
@@ -416,7 +416,7 @@ namespace THERB_UI.Room
             }
 
             RoomFactory roomFactory = new RoomFactory();
-            Room = roomFactory.CreateRoom(NakedRoomGeo, name);
+            Room = roomFactory.CreateRoom(roomGeo, name);
             Room.ThermalCapacity = thermalCapacity;
             Room.HumidityCapacity = humidityCapacity;
             Room.HAMCalculation = hamCalculation;
@@ -426,9 +426,9 @@ namespace THERB_UI.Room
             rooms.Add(Room);
             try
             {
-                        if (NakedWindowBreps != null)
+                        if (windowBreps != null)
                         {
-                            new RoomFactory().InstallWindowsToBuildingSurfaces(rooms, NakedWindowBreps, false);
+                            new RoomFactory().InstallWindowsToBuildingSurfaces(rooms, windowBreps, false);
                         }
             }
                     catch (Exception ex)
@@ -438,9 +438,9 @@ namespace THERB_UI.Room
             
             try
             {
-                if (NakedInDoorBreps != null)
+                if (inDoorBreps != null)
                 {
-                    new RoomFactory().InstallInteriorDoorsToBuildingSurfaces(rooms, NakedInDoorBreps, false);
+                    new RoomFactory().InstallInteriorDoorsToBuildingSurfaces(rooms, inDoorBreps, false);
                 }
             }
             catch (Exception ex)
